@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+using System;
+
+[System.Serializable]
+public class RandomNumbersRange
+{
+    public int startRandomFrom;
+    public int startRandomTo;
+}
+
+/// <summary>
+/// Picks one value from numbersToBeRandomized, or from a generated range, then raises OnRandomDone.
+/// </summary>
+public class RandomizeNumbers : MonoBehaviour
+{
+    [SerializeField] private RandomNumbersRange randomNumbersRange;
+    public bool useNumbersRangeForRandimizing;
+    public bool allowRepeating;
+
+    public UnityEvent OnRandomDone;
+
+    private int prevRandomIndex;
+    [SerializeField] private int[] numbersToBeRandomized;
+
+    /// <summary>
+    /// The range is converted into the array only once; changing the range later has no effect.
+    /// </summary>
+    private bool arrayWasOverridedWithNumbersRange;
+    public int GetRandomizedNumber { get; private set; }
+    public void RandomizeBetweenNumbers()
+    {
+        if(useNumbersRangeForRandimizing == true && randomNumbersRange != null)
+        {
+            if (arrayWasOverridedWithNumbersRange == false)
+            {
+                OverrideArrayContentWithNumbersRange();
+            }
+        }
+        // The array needs at least three entries; with two or fewer, nothing is picked and no
+        // event fires.
+        if (numbersToBeRandomized != null && numbersToBeRandomized.Length > 2)
+        {
+            int randIndex = UnityEngine.Random.Range(0, numbersToBeRandomized.Length);
+            GetRandomizedNumber = numbersToBeRandomized[randIndex];
+            if (allowRepeating == true)
+            {
+                // Despite the field name, prevRandomIndex holds the last picked value rather than
+                // an index.
+                if (GetRandomizedNumber == prevRandomIndex)
+                {
+                    List<int> filterListToPreventInifinitLooping = numbersToBeRandomized.ToList();
+                    filterListToPreventInifinitLooping.RemoveAt(randIndex);
+                    // The new index is stored only in randIndex and is never read, so
+                    // GetRandomizedNumber stays as it was.
+                    randIndex = UnityEngine.Random.Range(0, filterListToPreventInifinitLooping.Count);
+                }
+            }
+            prevRandomIndex = GetRandomizedNumber;
+            if(OnRandomDone != null)
+            {
+                OnRandomDone.Invoke();
+            }
+        }
+    }
+
+    void OverrideArrayContentWithNumbersRange()
+    {
+        // The array length is |to - from|. For example, from 2 to 5 gives a length of 3.
+        numbersToBeRandomized = new int[Mathf.Abs(randomNumbersRange.startRandomTo - randomNumbersRange.startRandomFrom)];
+        for (int i = randomNumbersRange.startRandomFrom; i <= randomNumbersRange.startRandomTo; i++)
+        {
+            // Values are written at their own index, so only values below the length are stored.
+            // For from 2 to 5 the array becomes [0, 0, 2].
+            if(i < numbersToBeRandomized.Length)
+            {
+                numbersToBeRandomized[i] = i;
+            }
+        }
+        arrayWasOverridedWithNumbersRange = true;
+    }
+}
