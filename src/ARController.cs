@@ -511,12 +511,15 @@ public partial class ARController : MonoBehaviour
     }
 
     /// <summary>
-    /// Does nothing if there is no detected plane or the first one already uses lamShader.
+    /// Starts placement (isStarted, StartSLAM); the planes stay as they are if there is no detected
+    /// plane or the first one already uses lamShader.
     /// Otherwise, without boolForLam, it hides all detected planes and clears planeGetner. With
     /// boolForLam it textures the plane with the current item.
     /// </summary>
     public void StartClicked()
     {
+        isStarted = true;
+        StartCoroutine(StartSLAM());
 
         if (detPlaneCh.transform.childCount > 0)
         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using System.IO;
 
 public class Favourites : MonoBehaviour

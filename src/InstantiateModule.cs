@@ -11,6 +11,7 @@ public class InstantiateModule : MonoBehaviour
     private GameObject instantiatedObject;
     public void InstantiateObject(GameObject templateObject) {
         instantiatedObject = GameObject.Instantiate(templateObject);
+        OnObjectInstantiated.Invoke();
     }
     /// <summary>
     /// Both getters return the same transform and throw if InstantiateObject has not been called

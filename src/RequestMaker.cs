@@ -58,6 +58,8 @@ public class RequestMaker : MonoBehaviour
         set
         {
             brands = value;
+            if (allBrands.Count == 0)
+                allBrands = brands.ToList<Brand>();
             pending.SetActive(false);
             LoadBrands(UIController.Instance.BrandContent, UIController.Instance.BrandItemPref, brands);
         }
@@ -420,7 +422,7 @@ public class RequestMaker : MonoBehaviour
                 g.name = sc.name;
                 // Outside category mode the count is the number of items in the matching
                 // subcategory of the current category, found by ID in Cats.
-                if (UIController.Instance.selection == UIController.UISelection.Category)
+                if (UIController.Instance.selection == UIController.FilterType.Cat)
                 {
                     g.transform.GetComponentInChildren<Text>().text = sc.name + " (" + sc.item_count + ")";
                 }

@@ -4,9 +4,7 @@ using System.IO;
 using System.Collections;
 using UnityEngine.UI;
 using System.Runtime.InteropServices;
-using UnityEngine.Networking;
 using System.Collections.Generic;
-using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// Captures the rendered scene into a texture, shows it for preview, and saves or shares it.

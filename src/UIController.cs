@@ -5,9 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Linq;
-using UnityEngine.Networking;
-using UnityEngine.SpatialTracking;
-using AmplifyShaderEditor;
 using UnityEngine.EventSystems;
 using static UIController;
 
@@ -42,7 +39,7 @@ public class UIController : MonoBehaviour
     public GameObject partnership;
     public GameObject menuForAbout;
 
-    public TranformController tController;
+    public TransformControllModul tController;
 
     public Sprite[] transTextures;
     public Sprite[] txts;

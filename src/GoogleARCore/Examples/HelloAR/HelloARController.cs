@@ -1,5 +1,4 @@
 using GoogleARCore;
-using GoogleARCore.Examples.Common;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -661,7 +660,7 @@ namespace GoogleARCore.Examples.HelloAR
             // The closing pair back to the first point is not added here, because the last placed
             // point already sits on the first point. For a square (0,0),(1,0),(1,1),(0,1),(0,0),
             // a1 - a2 = 2, giving an area of 1.
-            for (int i = i1 - 1; i < numberPoint - 2; i++)
+            for (int i = i1 - 1; i < numberPoint - 1; i++)
             {
                 a1 += rullPoint[i].transform.position.x * rullPoint[i + 1].transform.position.z;
                 a2 += rullPoint[i].transform.position.z * rullPoint[i + 1].transform.position.x;

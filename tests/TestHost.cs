@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>The host's scene for one test, with its own data folder; commands run as typed.</summary>
+public class TestHost : IDisposable
+{
+    readonly StringWriter output = new StringWriter();
+    public readonly string Data = Path.Combine(Path.GetTempPath(), "scene-" + Guid.NewGuid().ToString("N"));
+    public Host Host;
+
+    public TestHost(string apiUrl = "http://127.0.0.1:9/api/") { Host = new Host(apiUrl, Data, output); }
+
+    /// <summary>Runs the lines and returns what they printed.</summary>
+    public string Run(params string[] lines)
+    {
+        output.GetStringBuilder().Clear();
+        foreach (string line in lines) Host.Execute(line);
+        return output.ToString();
+    }
+
+    public GameObject Find(string name) { return Engine.Find(name); }
+
+    public void Dispose()
+    {
+        if (Directory.Exists(Data)) Directory.Delete(Data, true);
+    }
+}
