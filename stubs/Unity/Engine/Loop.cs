@@ -82,18 +82,20 @@ namespace UnityEngine
             NativeShare.shared.Clear();
         }
 
-        /// <summary>The first active object named by a name or a path ending in PARENT/CHILD.</summary>
+        /// <summary>The first active object named by a name or a path ending in PARENT/CHILD; NAME#N takes the N-th.</summary>
         public static GameObject Find(string path)
         {
+            int n = 1, hash = path.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
             string[] names = path.Split('/');
-            return Objects.FirstOrDefault(o =>
+            return Objects.Where(o =>
             {
                 if (!o.activeInHierarchy) return false;
                 Transform t = o.transform;
                 for (int i = names.Length - 1; i >= 0; i--, t = t.parent)
                     if (t == null || t.name != names[i]) return false;
                 return true;
-            });
+            }).Skip(n - 1).FirstOrDefault();
         }
 
         /// <summary>Ends the scene load: every active object wakes.</summary>
