@@ -196,7 +196,7 @@ public class Host
             else if (c is Image image && image.fillAmount < 1) s.Append(" fill " + image.fillAmount.ToString("0.00"));
             else if (c is Selectable sel && !sel.interactable) s.Append(" disabled");
             else if (c is Animator anim && anim.TrueBools.Any()) s.Append(" [" + string.Join(",", anim.TrueBools) + "]");
-            else if (c is Renderer r && r.sharedMaterials.Length > 0) s.Append(" material " + string.Join(",", r.sharedMaterials.Select(m => m.name + " " + m.color)) + (r.enabled ? "" : " hidden"));
+            else if (c is Renderer r && r.sharedMaterials.Length > 0) s.Append(" material " + string.Join(",", r.sharedMaterials.Select(m => m.name + (m.shader == null ? "" : " [" + m.shader.name + "]") + " " + m.color)) + (r.enabled ? "" : " hidden"));
         }
         if (!(go.transform is RectTransform))
         {

@@ -193,8 +193,7 @@ public static class Scene
         ui.shotButton = Button("shotButton", ui.ARUI, screenshot, "TakeAShot").gameObject;
         ui.shotButton.SetActive(false);
         ui.reposition = New("reposition", ui.ARUI, false);
-        ui.delete = Button("delete", ui.ARUI, ui, "DeleteItem").gameObject;
-        ui.delete.SetActive(false);
+        ui.delete = Button("delete", ui.placeItem, ui, "DeleteItem").gameObject;
         ui.addMore = New("addMore", ui.ARUI, false);
         ui.metrOn = New("metrOn", ui.ARUI, false);
         New("LaminateOn", ui.metrOn, false);

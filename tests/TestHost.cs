@@ -29,3 +29,12 @@ public class TestHost : IDisposable
         if (Directory.Exists(Data)) Directory.Delete(Data, true);
     }
 }
+
+public static class TestHostExtensions
+{
+    /// <summary>Browses from the home screen to an item and opens it in AR; the model loads.</summary>
+    public static string OpenInAR(this TestHost t, string category, string subcategory, string item)
+    {
+        return t.Run("wait 2", "click \"" + category + "\"", "wait 1", "click \"" + subcategory + "\"", "wait 1", "click \"" + item + "/Pic\"", "wait 2");
+    }
+}

@@ -103,7 +103,7 @@ namespace UnityEngine
                 float m12 = 2 * (y * z - w * x), m10 = 2 * (x * y + w * z), m11 = 1 - 2 * (x * x + z * z);
                 float m02 = 2 * (x * z + w * y), m22 = 1 - 2 * (x * x + y * y);
                 float m00 = 1 - 2 * (y * y + z * z), m20 = 2 * (x * z - w * y);
-                float ex = (float)Math.Asin(Mathf.Clamp(-m12, -1f, 1f)), ey, ez;
+                float ex = (float)Math.Atan2(-m12, Math.Sqrt(m10 * m10 + m11 * m11)), ey, ez;
                 if (Math.Abs(m12) < 0.99999f)
                 {
                     ey = (float)Math.Atan2(m02, m22);
