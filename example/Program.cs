@@ -99,13 +99,16 @@ public class Host
                 GameObject go = Find(a[0]);
                 Button button = go.GetComponent<Button>();
                 if (button == null) throw new ArgumentException(a[0] + " has no Button");
-                if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(go);
-                if (button.interactable) button.onClick.Invoke();
-                else output.WriteLine(a[0] + " is not interactable");
+                if (!button.interactable) throw new ArgumentException(a[0] + " is not interactable");
+                Engine.Frame(() =>
+                {
+                    EventSystem.current.SetSelectedGameObject(go);
+                    button.onClick.Invoke();
+                });
                 break;
             case "call":
                 var call = Path(a[0]);
-                Arguments.CallMethod(call.Item1, call.Item2[0], a.Skip(1).ToArray());
+                Engine.Frame(() => Arguments.CallMethod(call.Item1, call.Item2[0], a.Skip(1).ToArray()));
                 break;
             case "pose":
                 Transform phone = Camera.main.transform;

@@ -198,12 +198,14 @@ public static class Scene
         ui.metrOn = New("metrOn", ui.ARUI, false);
         New("LaminateOn", ui.metrOn, false);
         New("LaminateOff", ui.metrOn);
-        Button("PointButton", ui.ARUI, hello, "rull");
-        Button("UndoButton", ui.ARUI, hello, "DeleteLine");
-        Button("RemoveAll", ui.ARUI, ui, "removeAll");
-        hello.txtArea = Label("txtArea", ui.ARUI);
-        hello.angelText = Label("angelText", ui.ARUI);
-        hello.buttonSp = new[] { New("Snap15", ui.ARUI).AddComponent<RawImage>(), New("Snap45", ui.ARUI).AddComponent<RawImage>() };
+        GameObject measureUI = New("MeasureUI", canvas);
+        hello.anim = measureUI.AddComponent<Animator>();
+        Button("PointButton", measureUI, hello, "rull");
+        Button("UndoButton", measureUI, hello, "DeleteLine");
+        Button("RemoveAll", measureUI, ui, "removeAll");
+        hello.txtArea = Label("txtArea", measureUI);
+        hello.angelText = Label("angelText", measureUI);
+        hello.buttonSp = new[] { New("Snap15", measureUI).AddComponent<RawImage>(), New("Snap45", measureUI).AddComponent<RawImage>() };
         ui.calibPlaneCanvas = New("calibPlaneCanvas", canvas, false);
         ui.infoFloor = Label("infoFloor", canvas, "Point the phone at the floor").gameObject;
         ui.infoWall = Label("infoWall", canvas, "Point the phone at a wall").gameObject;
@@ -304,7 +306,6 @@ public static class Scene
         hello.FirstPersonCamera = camera;
         hello.objPos = objPos;
         hello.AndyPointPrefab = New("AndyPoint", prefabs);
-        hello.anim = menuAnim;
         hello.rullObj = point;
         hello.lineRenderer = line.GetComponent<LineRenderer>();
         hello.dottedLineRenderer = dotted.GetComponent<LineRenderer>();

@@ -105,7 +105,8 @@ namespace UnityEngine
             foreach (GameObject g in objects.ToList()) if (ReferenceEquals(g.transform.m_Parent, null)) Wake(g);
         }
 
-        public static void Frame()
+        /// <summary>One frame; events, if given, run where the event system would handle a press.</summary>
+        public static void Frame(Action events = null)
         {
             Time.frameCount++;
             Time.deltaTime = step;
@@ -120,6 +121,9 @@ namespace UnityEngine
             }
             foreach (Behaviour b in behaviours.ToList())
                 if (!b.destroyed && b.awoken && !b.started && b.isActiveAndEnabled) { b.started = true; Call(b, "Start"); }
+            Exception failed = null;
+            try { if (events != null) events(); }
+            catch (Exception e) { failed = e; }
             foreach (Behaviour b in behaviours.ToList())
                 if (!b.destroyed && b.started && b.isActiveAndEnabled) Call(b, "Update");
             foreach (var inv in invokes.ToList())
@@ -139,6 +143,7 @@ namespace UnityEngine
                 if (Alive(c) && c.waitOn is WaitForEndOfFrame) Advance(c);
             coroutines.RemoveAll(c => c.done);
             ProcessDestroys();
+            if (failed != null) throw failed;
         }
 
         /// <summary>Runs frames for the given simulated seconds.</summary>
