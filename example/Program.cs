@@ -199,6 +199,8 @@ public class Host
             else if (c is Image image && image.fillAmount < 1) s.Append(" fill " + image.fillAmount.ToString("0.00"));
             else if (c is Selectable sel && !sel.interactable) s.Append(" disabled");
             else if (c is Animator anim && anim.TrueBools.Any()) s.Append(" [" + string.Join(",", anim.TrueBools) + "]");
+            else if (c is GridLayoutGroup grid) s.Append(" cells " + grid.cellSize);
+            else if (c is RectTransform rect && rect.sizeDelta != new Vector2(100, 100)) s.Append(" size " + rect.sizeDelta);
             else if (c is Renderer r && r.sharedMaterials.Length > 0) s.Append(" material " + string.Join(",", r.sharedMaterials.Select(m => m.name + (m.shader == null ? "" : " [" + m.shader.name + "]") + " " + m.color)) + (r.enabled ? "" : " hidden"));
         }
         if (!(go.transform is RectTransform))

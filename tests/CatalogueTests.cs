@@ -184,7 +184,7 @@ public class CatalogueTests
         using (TestHost t = new TestHost(Server.Api))
         {
             Assert.Contains("\"Beds (0)\"", t.Run("wait 2", "click \"Kids room\"", "wait 1", "show SubcatContent"));
-            Assert.Equal("ItemContent\n", t.Run("click Beds", "wait 1", "show ItemContent"));
+            Assert.Equal("ItemContent size (0.00, 0.00)\n", t.Run("click Beds", "wait 1", "show ItemContent"));
             Assert.Contains("no active object pendingItem", t.Run("show pendingItem"));
         }
     }
