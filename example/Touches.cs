@@ -5,9 +5,9 @@ public static class Touches
 {
     const int steps = 10;
 
-    static Touch Finger(int id, Vector2 position, Vector2 delta, TouchPhase phase, int taps = 1)
+    static Touch Finger(Vector2 position, Vector2 delta, TouchPhase phase, int taps = 1)
     {
-        return new Touch { fingerId = id, position = position, deltaPosition = delta, phase = phase, tapCount = taps };
+        return new Touch { position = position, deltaPosition = delta, phase = phase, tapCount = taps };
     }
 
     /// <summary>COUNT taps in a row at one point; the n-th tap carries tap count n.</summary>
@@ -15,17 +15,17 @@ public static class Touches
     {
         for (int k = 1; k <= count; k++)
         {
-            Input.Enqueue(Finger(0, p, Vector2.zero, TouchPhase.Began, k));
-            Input.Enqueue(Finger(0, p, Vector2.zero, TouchPhase.Ended, k));
+            Input.Enqueue(Finger(p, Vector2.zero, TouchPhase.Began, k));
+            Input.Enqueue(Finger(p, Vector2.zero, TouchPhase.Ended, k));
         }
     }
 
     /// <summary>One finger from one point to another in even steps.</summary>
     public static void Drag(Vector2 from, Vector2 to)
     {
-        Input.Enqueue(Finger(0, from, Vector2.zero, TouchPhase.Began));
-        for (int i = 1; i <= steps; i++) Input.Enqueue(Finger(0, from + (to - from) * (i / (float)steps), (to - from) / steps, TouchPhase.Moved));
-        Input.Enqueue(Finger(0, to, Vector2.zero, TouchPhase.Ended));
+        Input.Enqueue(Finger(from, Vector2.zero, TouchPhase.Began));
+        for (int i = 1; i <= steps; i++) Input.Enqueue(Finger(from + (to - from) * (i / (float)steps), (to - from) / steps, TouchPhase.Moved));
+        Input.Enqueue(Finger(to, Vector2.zero, TouchPhase.Ended));
     }
 
     /// <summary>Two fingers 300 pixels apart turning clockwise on the screen by deg about a point.</summary>
@@ -38,7 +38,7 @@ public static class Touches
             Vector2 arm = new Vector2((float)System.Math.Cos(a), (float)System.Math.Sin(a)) * 150f;
             Vector2[] now = { centre - arm, centre + arm };
             TouchPhase phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
-            Input.Enqueue(Finger(0, now[0], last == null ? Vector2.zero : now[0] - last[0], phase), Finger(1, now[1], last == null ? Vector2.zero : now[1] - last[1], phase));
+            Input.Enqueue(Finger(now[0], last == null ? Vector2.zero : now[0] - last[0], phase), Finger(now[1], last == null ? Vector2.zero : now[1] - last[1], phase));
             last = now;
         }
     }

@@ -35,7 +35,7 @@ public class ARTests
             t.OpenInAR("Outdoor", "Benches", "Prototype stool");
             Assert.Contains("loadingProgress", t.Run("show loadingP"));
             Assert.True(ARController.Instance.currentItem == null);
-            Assert.Contains(Debug.errors, e => e.Contains("404 Not Found"));
+            Assert.Contains("WWW download had an error:404 Not Found", t.Log);
         }
     }
 

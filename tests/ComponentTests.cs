@@ -180,7 +180,7 @@ public class ComponentTests
             t.Run("new Gy", "add Gy GyroControll", "wait 0.04");
             Assert.True(Input.gyro.enabled);
             t.Run("new P", "add P BoxCollider", "add P planeDoubleClick", "set P.Transform.position 0,1.5,2", "pose 0 1.5 0 0 0", "tap 540 960");
-            Assert.Equal("click", Debug.errors.Last());
+            Assert.EndsWith("Error: click\n", t.Log);
         }
     }
 }

@@ -8,11 +8,19 @@ using Xunit;
 /// <summary>The host's scene for one test, with its own data folder; commands run as typed.</summary>
 public class TestHost : IDisposable
 {
-    readonly StringWriter output = new StringWriter();
+    readonly StringWriter output = new StringWriter(), log = new StringWriter();
+    readonly TextWriter standardError = Console.Error;
     public readonly string Data = Path.Combine(Path.GetTempPath(), "scene-" + Guid.NewGuid().ToString("N"));
     public Host Host;
 
-    public TestHost(string apiUrl = "http://127.0.0.1:9/api/") { Host = new Host(apiUrl, Data, output); }
+    public TestHost(string apiUrl = "http://127.0.0.1:9/api/")
+    {
+        Console.SetError(log);
+        Host = new Host(apiUrl, Data, output);
+    }
+
+    /// <summary>The engine's log lines so far.</summary>
+    public string Log { get { return log.ToString(); } }
 
     /// <summary>Runs the lines and returns what they printed.</summary>
     public string Run(params string[] lines)
@@ -26,6 +34,7 @@ public class TestHost : IDisposable
 
     public void Dispose()
     {
+        Console.SetError(standardError);
         if (Directory.Exists(Data)) Directory.Delete(Data, true);
     }
 }

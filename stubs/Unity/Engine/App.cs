@@ -9,14 +9,8 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        /// <summary>Every error logged since the scene was built.</summary>
-        public static List<string> errors = new List<string>();
         public static void Log(object message) { Console.Error.WriteLine("Log: " + message); }
-        public static void LogError(object message)
-        {
-            errors.Add(message + "");
-            Console.Error.WriteLine("Error: " + message);
-        }
+        public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
         public static void LogException(Exception e) { LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
     }
 

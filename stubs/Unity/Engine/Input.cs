@@ -11,7 +11,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position, deltaPosition;
         public int tapCount;
         public TouchPhase phase;
@@ -59,11 +58,10 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return button == 0 && current.Length > 0 && current[0].phase != TouchPhase.Ended; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && current.Length > 0 && current[0].phase == TouchPhase.Began; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && current.Length > 0 && current[0].phase == TouchPhase.Ended; }
-        /// <summary>"Mouse X" and "Mouse Y": the first finger's movement this frame at the default sensitivity of 0.1.</summary>
+        /// <summary>"Mouse X": the first finger's sideways movement this frame at the default sensitivity of 0.1.</summary>
         public static float GetAxis(string axisName)
         {
-            if (current.Length == 0) return 0;
-            return (axisName == "Mouse X" ? current[0].deltaPosition.x : axisName == "Mouse Y" ? current[0].deltaPosition.y : 0) * 0.1f;
+            return current.Length == 0 || axisName != "Mouse X" ? 0 : current[0].deltaPosition.x * 0.1f;
         }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
     }

@@ -75,7 +75,6 @@ namespace UnityEngine
             Input.Reset();
             WWW.Reset();
             HedgehogTeam.EasyTouch.EasyTouch.Reset();
-            Debug.errors.Clear();
             Application.openedURLs.Clear();
             Application.quitRequested = false;
             ScreenshotManager.gallery.Clear();

@@ -85,7 +85,7 @@ namespace UnityEngine
         public IntPtr GetNativeTexturePtr() { return (IntPtr)GetHashCode(); }
     }
 
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { RGB24 = 3 }
 
     public class Texture2D : Texture
     {

@@ -28,7 +28,6 @@ namespace UnityEngine.Events
         [NonSerialized] List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 
         /// <summary>Wires a call as a scene does; the argument is parsed for the method's parameter.</summary>
         public void AddPersistentCall(Object target, string methodName, string argument)
