@@ -138,9 +138,7 @@ public class Host
                     Show(root, 0);
                 break;
             case "new":
-                GameObject parent = a.Length > 1 ? Find(a[1]) : null;
-                GameObject created = parent != null && parent.transform is RectTransform ? new GameObject(a[0], typeof(RectTransform)) : new GameObject(a[0]);
-                if (parent != null) created.transform.SetParent(parent.transform, false);
+                Scene.New(a[0], a.Length > 1 ? Find(a[1]) : null);
                 break;
             case "add":
                 Type type = AppDomain.CurrentDomain.GetAssemblies().SelectMany(x => x.GetTypes()).FirstOrDefault(t => t.Name == a[1] && typeof(Component).IsAssignableFrom(t));

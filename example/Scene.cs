@@ -2,6 +2,7 @@
 // loading, its fields are set, then the scene wakes. Prefabs stay under the inactive "Prefabs" root.
 // Art is a blank placeholder.
 using System;
+using System.Linq;
 using GoogleARCore;
 using GoogleARCore.Examples.HelloAR;
 using HedgehogTeam.EasyTouch;
@@ -11,7 +12,8 @@ using UnityEngine.UI;
 
 public static class Scene
 {
-    static GameObject New(string name, GameObject parent, bool active = true)
+    /// <summary>An object under parent; under a UI object it is a UI object too.</summary>
+    public static GameObject New(string name, GameObject parent, bool active = true)
     {
         GameObject go = parent != null && parent.transform is RectTransform ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
         if (parent != null) go.transform.SetParent(parent.transform, false);
@@ -51,6 +53,9 @@ public static class Scene
         Uri api = new Uri(apiUrl);
         // The connectivity probe's outside address is answered by the catalogue server on this machine.
         WWW.hosts["google.com"] = api.GetLeftPart(UriPartial.Authority);
+        // The phone's settings at start: network up, microphone allowed, AR tracking.
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Application.authorizations = new System.Collections.Generic.List<UserAuthorization> { UserAuthorization.Microphone };
         Session.Status = SessionStatus.Tracking;
         Session.planes.Clear();
         Session.planes.Add(new DetectedPlane(new Pose(Vector3.zero, Quaternion.identity), DetectedPlaneType.HorizontalUpwardFacing));
@@ -92,15 +97,14 @@ public static class Scene
         GameObject objPos = New("objPos", canvas);
         objPos.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
 
-        GameObject controllers = null;
-        UIController ui = New("UIController", controllers).AddComponent<UIController>();
-        RequestMaker requestMaker = New("RequestMaker", controllers).AddComponent<RequestMaker>();
-        Favourites favourites = New("Favourites", controllers).AddComponent<Favourites>();
-        ARController ar = New("ARController", controllers).AddComponent<ARController>();
-        HelloARController hello = New("HelloARController", controllers).AddComponent<HelloARController>();
-        Screenshot screenshot = New("Screenshot", controllers).AddComponent<Screenshot>();
-        ScreenRecordingManager recording = New("ScreenRecordingManager", controllers).AddComponent<ScreenRecordingManager>();
-        GameObject rotationObject = New("ObjectRotation", controllers);
+        UIController ui = New("UIController", null).AddComponent<UIController>();
+        RequestMaker requestMaker = New("RequestMaker", null).AddComponent<RequestMaker>();
+        Favourites favourites = New("Favourites", null).AddComponent<Favourites>();
+        ARController ar = New("ARController", null).AddComponent<ARController>();
+        HelloARController hello = New("HelloARController", null).AddComponent<HelloARController>();
+        Screenshot screenshot = New("Screenshot", null).AddComponent<Screenshot>();
+        ScreenRecordingManager recording = New("ScreenRecordingManager", null).AddComponent<ScreenRecordingManager>();
+        GameObject rotationObject = New("ObjectRotation", null);
         ObjectRotation rotation = rotationObject.AddComponent<ObjectRotation>();
         New("EventSystem", null).AddComponent<EventSystem>();
 
@@ -282,11 +286,9 @@ public static class Scene
         GameObject projectorObject = New("Projector", shadow);
         Projector projector = projectorObject.AddComponent<Projector>();
         projector.material = new Material(Shader.Find("DynamicShadowProjector/Shadow")) { name = "shadow" };
-        typeof(ShadowProjector).GetField("shadowProjector", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(shadowProjector, projector);
-        typeof(ShadowProjector).GetField("shadowTextureRenderer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .SetValue(shadowProjector, projectorObject.AddComponent<DynamicShadowProjector.ShadowTextureRenderer>());
-        typeof(ShadowProjector).GetField("drawTargetObject", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .SetValue(shadowProjector, projectorObject.AddComponent<DynamicShadowProjector.DrawTargetObject>());
+        // Its fields are private [SerializeField] ones, set here as the scene file sets them.
+        foreach (Component part in new Component[] { projector, projectorObject.AddComponent<DynamicShadowProjector.ShadowTextureRenderer>(), projectorObject.AddComponent<DynamicShadowProjector.DrawTargetObject>() })
+            typeof(ShadowProjector).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).First(f => f.FieldType == part.GetType()).SetValue(shadowProjector, part);
 
         // ---- the controllers' fields ----
         requestMaker.mainURL = apiUrl;

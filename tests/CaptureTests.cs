@@ -163,7 +163,6 @@ public class CaptureTests
         finally
         {
             Console.SetOut(console);
-            GoogleARCore.Session.Status = GoogleARCore.SessionStatus.Tracking;
         }
     }
 }
