@@ -53,15 +53,13 @@ namespace UnityEngine
         [NonSerialized] bool m_Active = true;
         [NonSerialized] string m_Tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, typeof(Transform)) { }
-        public GameObject(string name, params Type[] types)
+        /// <summary>An object whose transform is of the given type (Transform or RectTransform).</summary>
+        public GameObject(string name, Type transformType)
         {
             this.name = name;
-            Type t = types.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform);
-            m_Transform = (Transform)Engine.Attach(this, t);
+            m_Transform = (Transform)Engine.Attach(this, transformType);
             Engine.objects.Add(this);
-            foreach (Type c in types.Where(x => !typeof(Transform).IsAssignableFrom(x))) AddComponent(c);
         }
 
         public Transform transform { get { return m_Transform; } }
