@@ -204,12 +204,20 @@ public static class Scene
         New("LaminateOff", ui.metrOn);
         GameObject measureUI = New("MeasureUI", canvas);
         hello.anim = measureUI.AddComponent<Animator>();
+        Button("MeasureButton", measureUI, hello, "changeSurfacePoint", "true");
         Button("PointButton", measureUI, hello, "rull");
         Button("UndoButton", measureUI, hello, "DeleteLine");
         Button("RemoveAll", measureUI, ui, "removeAll");
         hello.txtArea = Label("txtArea", measureUI);
         hello.angelText = Label("angelText", measureUI);
-        hello.buttonSp = new[] { New("Snap15", measureUI).AddComponent<RawImage>(), New("Snap45", measureUI).AddComponent<RawImage>() };
+        hello.buttonSp = new RawImage[2];
+        for (int i = 0; i < 2; i++)
+        {
+            Button snap = Button(i == 0 ? "Snap15" : "Snap45", measureUI, hello, "planeBoolChange", "true");
+            snap.onClick.AddPersistentCall(hello, "angelOfLine", i == 0 ? "15" : "45");
+            snap.onClick.AddPersistentCall(hello, "buttonColorChange", i.ToString());
+            hello.buttonSp[i] = snap.gameObject.AddComponent<RawImage>();
+        }
         ui.calibPlaneCanvas = New("calibPlaneCanvas", canvas, false);
         ui.infoFloor = Label("infoFloor", canvas, "Point the phone at the floor").gameObject;
         ui.infoWall = Label("infoWall", canvas, "Point the phone at a wall").gameObject;
@@ -223,18 +231,27 @@ public static class Scene
         screenshot.imageAfterScreenShot = New("imageAfterScreenShot", afterShot).AddComponent<RawImage>();
         Button("Save", afterShot, screenshot, "SaveAfterScreeShot");
         Button("Share", afterShot, screenshot, "Share");
+        Button("Discard", afterShot, screenshot, "Discard");
         screenshot.UI_AfterScreenShot = afterShot;
         screenshot.uiGameobject = new[] { ui.bottom, ui.ARUI };
         screenshot.anim = menuAnim;
 
-        recording.VideoPlayButton = Button("VideoPlayButton", canvas, recording, "Record").gameObject;
-        recording.VideoStopButton = Button("VideoStopButton", canvas, recording, "StopRecord").gameObject;
-        recording.VideoStopButton.SetActive(false);
-        recording.Video_Capturing_Elements = New("Video_Capturing_Elements", canvas);
+        recording.Video_Capturing_Elements = New("Video_Capturing_Elements", canvas, false);
         recording.capturing_timer_text = Label("capturing_timer_text", recording.Video_Capturing_Elements);
         recording.UI = ui.bottom;
         recording.other_elements = New("other_elements", canvas);
         recording.MainMenuButton = New("MainMenuButton", canvas);
+        Button play = Button("VideoPlayButton", canvas, recording, "Record"), stop = Button("VideoStopButton", canvas, recording, "StopRecord");
+        // While recording only the timer's panel shows; stopping puts the rest back.
+        foreach (GameObject part in new[] { recording.Video_Capturing_Elements, recording.UI, recording.other_elements, recording.MainMenuButton })
+        {
+            bool timer = part == recording.Video_Capturing_Elements;
+            play.onClick.AddPersistentCall(part, "SetActive", timer ? "true" : "false");
+            stop.onClick.AddPersistentCall(part, "SetActive", timer ? "false" : "true");
+        }
+        recording.VideoPlayButton = play.gameObject;
+        recording.VideoStopButton = stop.gameObject;
+        recording.VideoStopButton.SetActive(false);
         recording.Record_Max_Time_minutes = 1;
 
         // ---- prefabs ----

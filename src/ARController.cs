@@ -154,6 +154,13 @@ public partial class ARController : MonoBehaviour
         // Waits for Screenshot to raise its flag, so overlays stay hidden for the whole capture.
         yield return new WaitUntil(() => Screenshot.instance.screenShot);
 
+        foreach (GameObject item in GoogleARCore.Examples.HelloAR.HelloARController.instance.planeForarea)
+        {
+            {
+                item.SetActive(true);
+            }
+        }
+
         GameObject[] backPlan = GameObject.FindGameObjectsWithTag("planeForSurface");
         foreach (var item in backPlan)
         {
@@ -168,12 +175,6 @@ public partial class ARController : MonoBehaviour
             item.transform.GetChild(0).gameObject.SetActive(true);
         }
 
-        foreach (GameObject item in GoogleARCore.Examples.HelloAR.HelloARController.instance.planeForarea)
-        {
-            {
-                item.SetActive(true);
-            }
-        }
         // Lowering the flag makes the next double tap wait for a fresh capture.
         Screenshot.instance.screenShot = false;
 
@@ -333,6 +334,7 @@ public partial class ARController : MonoBehaviour
         var quickDrag = item.AddComponent<QuickDrag>();
         easyTouchTap.actionTriggering = QuickTap.ActionTriggering.Double_Tap;
         GoogleARCore.Examples.HelloAR.HelloARController.instance.animControl(false);
+        EasyTouch.On_DoubleTap -= On_DoubleTap;
         EasyTouch.On_DoubleTap += On_DoubleTap;
         EasyTouch.On_Twist += On_Twist;
         EasyTouch.On_TwistEnd += On_TwistEnd;
@@ -361,6 +363,7 @@ public partial class ARController : MonoBehaviour
             curSwipe.enabled = true;
             
 
+            EasyTouch.On_Drag -= On_Drag;
             EasyTouch.On_Drag += On_Drag;
 
            Debug.Log(swipeaxis);
@@ -383,9 +386,11 @@ public partial class ARController : MonoBehaviour
             curSwipe.is2Finger = true;
             curSwipe.enabled = true;
 
+            EasyTouch.On_Drag -= On_DragWall;
             EasyTouch.On_Drag += On_DragWall;
             item.transform.tag = "wall";
         }
+        EasyTouch.On_DragEnd -= On_DragEnd;
         EasyTouch.On_DragEnd += On_DragEnd;
         Debug.Log("instantiated");
     }

@@ -53,9 +53,8 @@ public class RandomizeNumbers : MonoBehaviour
                 {
                     List<int> filterListToPreventInifinitLooping = numbersToBeRandomized.ToList();
                     filterListToPreventInifinitLooping.RemoveAt(randIndex);
-                    // The new index is stored only in randIndex and is never read, so
-                    // GetRandomizedNumber stays as it was.
                     randIndex = UnityEngine.Random.Range(0, filterListToPreventInifinitLooping.Count);
+                    GetRandomizedNumber = filterListToPreventInifinitLooping[randIndex];
                 }
             }
             prevRandomIndex = GetRandomizedNumber;
@@ -68,16 +67,11 @@ public class RandomizeNumbers : MonoBehaviour
 
     void OverrideArrayContentWithNumbersRange()
     {
-        // The array length is |to - from|. For example, from 2 to 5 gives a length of 3.
-        numbersToBeRandomized = new int[Mathf.Abs(randomNumbersRange.startRandomTo - randomNumbersRange.startRandomFrom)];
+        // The array holds every value from start to end. For example, from 2 to 5 gives [2, 3, 4, 5].
+        numbersToBeRandomized = new int[Mathf.Abs(randomNumbersRange.startRandomTo - randomNumbersRange.startRandomFrom) + 1];
         for (int i = randomNumbersRange.startRandomFrom; i <= randomNumbersRange.startRandomTo; i++)
         {
-            // Values are written at their own index, so only values below the length are stored.
-            // For from 2 to 5 the array becomes [0, 0, 2].
-            if(i < numbersToBeRandomized.Length)
-            {
-                numbersToBeRandomized[i] = i;
-            }
+            numbersToBeRandomized[i - randomNumbersRange.startRandomFrom] = i;
         }
         arrayWasOverridedWithNumbersRange = true;
     }

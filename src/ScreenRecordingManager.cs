@@ -246,6 +246,7 @@ public class ScreenRecordingManager : MonoBehaviour {
 
             minutes_txt = minutes < 10 ? "0" + minutes : minutes + "";
             seconds_txt = seconds < 10 ? "0" + seconds : seconds + "";
+            capturing_timer_text.text = minutes_txt + ":" + seconds_txt;
 
             //---Auto Stop Recording After The Given "Max Time"---//
             if (minutes < 0)

@@ -141,6 +141,7 @@ public class Screenshot : MonoBehaviour
 
     public void Discard()
     {
+        UI_AfterScreenShot.SetActive(false);
     }
 
    

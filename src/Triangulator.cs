@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Splits a simple polygon into triangles by cutting off ears. The outline may be given in either
-/// winding; the result is a list of vertex indices, three per triangle.
+/// winding; the result is a list of vertex indices, three per triangle, each clockwise in (x, y), so
+/// a mesh laid in (x, z) faces up.
 /// </summary>
 public class Triangulator
 {
@@ -37,8 +38,8 @@ public class Triangulator
             if (IsEar(a, b, c, left))
             {
                 indices.Add(a);
-                indices.Add(b);
                 indices.Add(c);
+                indices.Add(b);
                 left.RemoveAt(v % left.Count);
                 guard = 2 * left.Count;
             }

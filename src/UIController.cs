@@ -589,6 +589,7 @@ public class UIController : MonoBehaviour
         brands.SetActive(false);
         cats.SetActive(true);
         selection = FilterType.Cat;
+        curBID = string.Empty;
         RequestMaker.Instance.cats = new Category[0];
         foreach (Transform cat in CatContent.transform)
         {
@@ -1176,23 +1177,23 @@ public class UIController : MonoBehaviour
             {
                 if (isConnected)
                 {
-                    if (RequestMaker.Instance.banners.Length == 0)
+                    if (RequestMaker.Instance.banners == null || RequestMaker.Instance.banners.Length == 0)
                     {
                         RequestMaker.Instance.GetBanners();
                     }
                     // Only the first empty list in the order cats, brands, subcats, items is
-                    // requested on each check. Banners are checked separately. A null list here
-                    // throws, and Back sets subcats, banners and brands to null.
+                    // requested on each check. Banners are checked separately. A null list, as Back
+                    // and RequestMaker.Start leave, counts as empty.
                     if (RequestMaker.Instance.cats.Length == 0)
                     {
                         RequestMaker.Instance.GetCategories(String.Empty); 
                     }
-                    else if (RequestMaker.Instance.brands.Length == 0)
+                    else if (RequestMaker.Instance.brands == null || RequestMaker.Instance.brands.Length == 0)
                     {
                         Debug.Log("banners");
                         RequestMaker.Instance.GetBrands();
                     }
-                    else if (RequestMaker.Instance.subcats.Length == 0)
+                    else if (RequestMaker.Instance.subcats == null || RequestMaker.Instance.subcats.Length == 0)
                     {
                         RequestMaker.Instance.GetSubcategories(curCID, curBID);
                     }

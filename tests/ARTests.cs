@@ -196,7 +196,12 @@ public class ARTests
             t.Run("click delete", "wait 0.1");
             Assert.True(ARController.Instance.currentItem == null);
             Assert.Contains("no active object placeItem", t.Run("show placeItem"));
-            t.Run("call HelloARController.HelloARController.changeSurfacePoint true", "click PointButton", "click RemoveAll", "wait 0.1");
+            // Each placement took the double tap once, so a surface measured beside the items gives one shot.
+            t.Run("click MeasureButton");
+            foreach (string corner in new[] { "-2 1.5 0.5", "-1 1.5 0.5", "-1 1.5 1.5", "-2 1.5 0.5" }) t.Run("pose " + corner + " 90 0", "click PointButton");
+            t.Run("pose -1.3 1.5 0.8 90 0", "tap 540 960 2", "wait 0.2");
+            Assert.Equal(1, t.Log.Split("Screen SHOOOT").Length - 1);
+            t.Run("click PointButton", "click RemoveAll", "wait 0.1");
             Assert.Null(t.Find("Oslo sofa(Clone)"));
             Assert.Null(t.Find("pointmas(Clone)"));
             Assert.Empty(ARController.Instance.myGameObjects);

@@ -17,6 +17,9 @@ public class CaptureTests
             t.Run("wait 0.033");
             Assert.NotNull(t.Find("bottom"));
             Assert.Contains("imageAfterScreenShot picture 1080x1920", t.Run("show UI_AfterScreenShot"));
+            t.Run("click UI_AfterScreenShot/Discard", "wait 0.1");
+            Assert.Null(t.Find("UI_AfterScreenShot"));
+            Assert.Empty(ScreenshotManager.gallery);
         }
     }
 
@@ -39,11 +42,12 @@ public class CaptureTests
     {
         using (TestHost t = new TestHost())
         {
-            t.Run("wait 0.1", "call Screenshot.Screenshot.TakeAShot", "click UI_AfterScreenShot/Share", "click UI_AfterScreenShot/Share", "wait 3");
+            t.Run("wait 0.1", "call Screenshot.Screenshot.TakeAShot", "click UI_AfterScreenShot/Share", "call Screenshot.Screenshot.Share", "wait 3");
+            Assert.Null(t.Find("UI_AfterScreenShot"));
             string file = Path.Combine(Application.temporaryCachePath, "shared img.png");
             Assert.Equal(new[] { file, "InteriAR", "#InteriAR!" }, NativeShare.shared.Single());
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(file).Take(4));
-            t.Run("click UI_AfterScreenShot/Share", "wait 3");
+            t.Run("call Screenshot.Screenshot.Share", "wait 3");
             Assert.Single(NativeShare.shared);
             t.Run("call Screenshot.Screenshot.TakeAShot", "click UI_AfterScreenShot/Share", "wait 3");
             Assert.Equal(2, NativeShare.shared.Count);
@@ -60,12 +64,15 @@ public class CaptureTests
             t.Run("wait 0.1", "click VideoPlayButton");
             Assert.Null(t.Find("VideoPlayButton"));
             Assert.NotNull(t.Find("VideoStopButton"));
-            t.Run("wait 2");
+            Assert.Null(t.Find("bottom"));
+            Assert.Contains("capturing_timer_text \"00:59\"", t.Run("wait 2", "show Video_Capturing_Elements"));
             Assert.True(AndroidRecordManager.Instance.isRunning);
             Assert.True(ScreenRecordingManager.inRecordingProcess);
             t.Run("click VideoStopButton");
             Assert.False(AndroidRecordManager.Instance.isRunning);
             Assert.NotNull(t.Find("VideoPlayButton"));
+            Assert.NotNull(t.Find("bottom"));
+            Assert.Null(t.Find("Video_Capturing_Elements"));
             string video = File.ReadAllText(Video(t));
             Assert.StartsWith("video 720x1280 30 fps 10000 bps ", video);
             Assert.InRange(int.Parse(video.Split(' ')[6]), 58, 61);
@@ -88,6 +95,9 @@ public class CaptureTests
             Assert.NotNull(t.Find("VideoPlayButton"));
             Assert.NotNull(t.Find("bottom"));
             Assert.NotNull(t.Find("other_elements"));
+            Assert.Null(t.Find("Video_Capturing_Elements"));
+            t.Run("click VideoPlayButton");
+            Assert.NotNull(t.Find("Video_Capturing_Elements"));
         }
     }
 

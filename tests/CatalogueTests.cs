@@ -1,4 +1,9 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.Hosting;
 using UnityEngine;
 using Xunit;
 
@@ -59,6 +64,8 @@ public class CatalogueTests
             // The brand already shown only closes the window.
             Assert.Contains("Glass table", t.Run("click brandFilterButton", "click \"brandFilterContainer/ListEntry(Clone)#1\"", "show brandFilterWindow", "wait 1", "show ItemContent"));
             Assert.Contains("no active object brandFilterWindow", t.Run("show brandFilterWindow"));
+            // Back to the home screen, the Categories tab lists every brand's subcategories again.
+            Assert.Contains("\"Ceiling lamps (1)\"", t.Run("click back", "click catBrand/CatsTab", "wait 1", "click Lighting", "wait 1", "show SubcatContent"));
         }
     }
 
@@ -109,9 +116,13 @@ public class CatalogueTests
     }
 
     [Fact]
-    public void UnreachableServerShowsTheWarningAndChecksBringTheDataBack()
+    public async Task UnreachableServerShowsTheWarningAndRetryBringsTheDataBack()
     {
-        using (TestHost t = new TestHost())
+        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        string origin = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        using (TestHost t = new TestHost(origin + "/api/"))
         {
             Assert.Contains("No connection", t.Run("wait 2", "show networkWarningBanner"));
             Assert.Contains("no active", t.Run("click networkWarningBanner/Close", "show networkWarningBanner"));
@@ -119,15 +130,27 @@ public class CatalogueTests
             Assert.Contains("No connection", t.Run("call UIController.UIController.checkNetworkAvailability", "wait 1", "show networkWarningBanner"));
             t.Run("click networkWarningBanner/Close", "setting reachability NotReachable", "call UIController.UIController.checkNetworkAvailability");
             Assert.Contains("No connection", t.Run("show networkWarningBanner"));
-        }
-        using (TestHost t = new TestHost(Server.Api))
-        {
-            // With the server up, the check fetches the first list still empty and hides the warning.
-            t.Run("wait 2", "setting reachability ReachableViaLocalAreaNetwork");
-            RequestMaker.Instance.cats = new Category[0];
-            t.Run("call UIController.UIController.checkNetworkAvailability", "wait 1");
-            Assert.Equal(6, RequestMaker.Instance.cats.Length);
-            Assert.Contains("no active", t.Run("show networkWarningBanner"));
+            // The server comes up: Retry fetches the missing banners and categories and hides the warning.
+            WebApplication server = CatalogServer.Build(new[] { "--urls", origin });
+            server.Start();
+            try
+            {
+                t.Run("setting reachability ReachableViaLocalAreaNetwork", "click networkWarningBanner/Retry", "wait 2");
+                Assert.Contains("no active", t.Run("show networkWarningBanner"));
+                Assert.Equal(3, RequestMaker.Instance.banners.Length);
+                Assert.Contains("\"Living room (2)\"", t.Run("show CatContent"));
+                // Back leaves the brands and banners unset; Retry fetches them again.
+                t.Run("click \"Living room\"", "wait 1", "click Sofas", "wait 1", "click back", "setting reachability NotReachable",
+                    "call UIController.UIController.checkNetworkAvailability", "setting reachability ReachableViaLocalAreaNetwork",
+                    "click networkWarningBanner/Retry", "wait 2");
+                Assert.Contains("no active", t.Run("show networkWarningBanner"));
+                Assert.Equal(3, RequestMaker.Instance.brands.Length);
+                Assert.DoesNotContain("NullReferenceException", t.Log);
+            }
+            finally
+            {
+                await server.StopAsync();
+            }
         }
     }
 

@@ -77,7 +77,7 @@ public class ComponentTests
     }
 
     [Fact]
-    public void RandomizeNumbersNeedsThreeEntriesAndTurnsItsRangeIntoIndexedValues()
+    public void RandomizeNumbersNeedsThreeEntriesAndPicksEveryValueOfItsRangeWithoutRepeatsWhenAsked()
     {
         using (TestHost t = WithDisplay())
         {
@@ -86,11 +86,16 @@ public class ComponentTests
             Assert.Equal("", Shown(t));
             t.Run("set R.RandomizeNumbers.useNumbersRangeForRandimizing true", "set R.RandomizeNumbers.randomNumbersRange.startRandomFrom 2",
                 "set R.RandomizeNumbers.randomNumbersRange.startRandomTo 5");
-            for (int i = 0; i < 10; i++)
+            var picked = new System.Collections.Generic.List<string>();
+            for (int i = 0; i < 80; i++)
             {
+                if (i == 40) t.Run("set R.RandomizeNumbers.allowRepeating true");
                 t.Run("call R.RandomizeNumbers.RandomizeBetweenNumbers");
-                Assert.Contains(Shown(t), new[] { "0", "2" });
+                picked.Add(Shown(t));
+                if (i > 40) Assert.NotEqual(picked[i - 1], picked[i]);
             }
+            Assert.Equal(new[] { "2", "3", "4", "5" }, picked.Take(40).Distinct().OrderBy(v => v));
+            Assert.Equal(new[] { "2", "3", "4", "5" }, picked.Distinct().OrderBy(v => v));
         }
     }
 

@@ -18,7 +18,7 @@ public class MeasureTests
     static TestHost Measuring()
     {
         TestHost t = new TestHost();
-        t.Run("wait 0.1", "call UIController.UIController.meterControler", "call HelloARController.HelloARController.changeSurfacePoint true");
+        t.Run("wait 0.1", "click MeasureButton");
         return t;
     }
 
@@ -88,7 +88,8 @@ public class MeasureTests
             Assert.Equal("91.", Hello.angelText.text);
             t.Run("pose 2.5 1.5 0.5 90 0");
             Assert.Equal("178.", Hello.angelText.text);
-            t.Run("call HelloARController.HelloARController.planeBoolChange true", "call HelloARController.HelloARController.angelOfLine 45");
+            t.Run("click Snap45");
+            Assert.Equal(Color.black, Hello.buttonSp[1].color);
             // 3 cm of cursor height tilt the angle: 0.00873 m aside gives 90.5 degrees, near a multiple of 45.
             t.Run("pose 1.50873 1.5 1.5 90 0", "wait 0.033");
             Assert.Equal("90.", Hello.angelText.text);
@@ -116,7 +117,13 @@ public class MeasureTests
             Assert.Equal("planeForSurface", surface.tag);
             Assert.Same(Hello.newPlaneParent.transform, surface.transform.parent);
             Assert.Equal(4, surface.GetComponent<MeshFilter>().mesh.vertices.Length);
-            Assert.Equal(6, surface.GetComponent<MeshFilter>().mesh.triangles.Length);
+            Mesh mesh = surface.GetComponent<MeshFilter>().mesh;
+            Assert.Equal(6, mesh.triangles.Length);
+            for (int i = 0; i < 6; i += 3)
+            {
+                Vector3 p = mesh.vertices[mesh.triangles[i]], q = mesh.vertices[mesh.triangles[i + 1]], r = mesh.vertices[mesh.triangles[i + 2]];
+                Assert.True(Vector3.Cross(q - p, r - p).y > 0);
+            }
             Assert.Equal("1.35", surface.transform.GetChild(0).GetComponent<TextMesh>().text);
             Bounds b = surface.GetComponent<MeshRenderer>().bounds;
             Assert.Equal(b.center.x, surface.transform.GetChild(0).position.x, 4);
@@ -196,11 +203,15 @@ public class MeasureTests
     }
 
     [Fact]
-    public void DoubleTapOnASurfaceShowsItsTopViewForTheShotThenPutsTheOverlaysBack()
+    public void DoubleTapOnASurfaceShowsItsTopViewForOneShotThenPutsEverySurfaceBack()
     {
         using (TestHost t = Measuring())
         {
             Square(t);
+            Point(t, 2.5f, 0.5f);
+            Point(t, 3.53f, 0.52f);
+            Point(t, 3.51f, 1.03f);
+            Point(t, 2.52f, 0.51f);
             GameObject surface = Hello.planeForarea[0];
             GameObject camera = surface.transform.Find("Camera").gameObject;
             t.Run("pose 1.06 1.5 1.11 90 0");
@@ -219,6 +230,19 @@ public class MeasureTests
             Assert.True(Hello.plane.activeSelf);
             Assert.False(Screenshot.instance.screenShot);
             Assert.Contains("imageAfterScreenShot picture 1080x1920", t.Run("show UI_AfterScreenShot"));
+            EverySurfaceShowsWithItsTopCameraOff(t, 1);
+            t.Run("pose 3 1.5 0.7 90 0", "tap 540 960 2", "wait 0.2");
+            EverySurfaceShowsWithItsTopCameraOff(t, 2);
+        }
+    }
+
+    static void EverySurfaceShowsWithItsTopCameraOff(TestHost t, int shots)
+    {
+        Assert.Equal(shots, t.Log.Split("Screen SHOOOT").Length - 1);
+        foreach (GameObject surface in Hello.planeForarea)
+        {
+            Assert.True(surface.activeSelf && surface.GetComponent<MeshRenderer>().enabled);
+            Assert.False(surface.transform.Find("Camera").gameObject.activeSelf);
         }
     }
 
@@ -293,8 +317,9 @@ public class MeasureTests
             {
                 Vector2 a = outline[tris[i]], b = outline[tris[i + 1]], c = outline[tris[i + 2]];
                 float twice = (b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x);
-                Assert.True(twice > 0);
-                area += twice / 2;
+                // Clockwise, so laid in (x, z) it faces up.
+                Assert.True(twice < 0);
+                area -= twice / 2;
             }
             Assert.Equal(3f, area, 5);
         }

@@ -528,8 +528,8 @@ namespace GoogleARCore.Examples.HelloAR
             var quickDrag = child.AddComponent<HedgehogTeam.EasyTouch.QuickDrag>();
 
             quickTap.actionTriggering = HedgehogTeam.EasyTouch.QuickTap.ActionTriggering.Double_Tap;
-            // These handlers are added each time a point or surface is created and are never
-            // removed here, so the same handler is subscribed repeatedly.
+            // Removed first, so each handler is subscribed once however many points or surfaces exist.
+            HedgehogTeam.EasyTouch.EasyTouch.On_DoubleTap -= ARController.Instance.On_DoubleTap;
             HedgehogTeam.EasyTouch.EasyTouch.On_DoubleTap += ARController.Instance.On_DoubleTap;
 
             quickDrag.isOnTouch = true;
@@ -551,7 +551,9 @@ namespace GoogleARCore.Examples.HelloAR
             quickTwist.is2Finger = true;
             quickTwist.enabled = true;
 
+            HedgehogTeam.EasyTouch.EasyTouch.On_Drag -= ARController.Instance.On_Drag;
             HedgehogTeam.EasyTouch.EasyTouch.On_Drag += ARController.Instance.On_Drag;
+            HedgehogTeam.EasyTouch.EasyTouch.On_DragEnd -= ARController.Instance.On_DragEnd;
             HedgehogTeam.EasyTouch.EasyTouch.On_DragEnd += ARController.Instance.On_DragEnd;
         }
         public void rullControl(int k1, int k2)
