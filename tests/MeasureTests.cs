@@ -31,6 +31,14 @@ public class MeasureTests
         Point(t, 0.52f, 0.51f);
     }
 
+    static void Triangle(TestHost t)
+    {
+        Point(t, 2.5f, 0.5f);
+        Point(t, 3.53f, 0.52f);
+        Point(t, 3.51f, 1.03f);
+        Point(t, 2.52f, 0.51f);
+    }
+
     [Fact]
     public void MeasureModeSwitchesTheCursorWhichFollowsTheHitAndTheScanHint()
     {
@@ -132,10 +140,7 @@ public class MeasureTests
             Assert.Equal(5, surface.GetComponentsInChildrenNamed("pointmas(Clone)"));
             Assert.Equal(4, surface.GetComponentsInChildrenNamed("LengthText(Clone)"));
             // The next outline starts afresh and its area is listed after the first.
-            Point(t, 2.5f, 0.5f);
-            Point(t, 3.53f, 0.52f);
-            Point(t, 3.51f, 1.03f);
-            Point(t, 2.52f, 0.51f);
+            Triangle(t);
             Assert.StartsWith("S1=1.35\nS2=0.26\n", Hello.txtArea.text);
             Assert.Equal(2, Hello.planeForarea.Count);
         }
@@ -208,10 +213,7 @@ public class MeasureTests
         using (TestHost t = Measuring())
         {
             Square(t);
-            Point(t, 2.5f, 0.5f);
-            Point(t, 3.53f, 0.52f);
-            Point(t, 3.51f, 1.03f);
-            Point(t, 2.52f, 0.51f);
+            Triangle(t);
             GameObject surface = Hello.planeForarea[0];
             GameObject camera = surface.transform.Find("Camera").gameObject;
             t.Run("pose 1.06 1.5 1.11 90 0");
