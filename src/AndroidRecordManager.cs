@@ -44,11 +44,11 @@ public class AndroidRecordManager : MonoBehaviour
     {
 
 
-        // FindClass returns a local reference here, yet DeleteGlobalRef is called on it.
+        // FindClass returns a local reference, so it is released with DeleteLocalRef.
         IntPtr classID = AndroidJNI.FindClass("com/intel/inde/mp/samples/unity/Capturing");
         if (classID != IntPtr.Zero)
         {
-            AndroidJNI.DeleteGlobalRef(classID);
+            AndroidJNI.DeleteLocalRef(classID);
         }
 
         if (playerActivityContext != null)
@@ -56,7 +56,10 @@ public class AndroidRecordManager : MonoBehaviour
             playerActivityContext.Dispose();
             playerActivityContext = null;
         }
-        // The global reference to the Capturing object is only cleared here and never deleted.
+        if (capturingObject != IntPtr.Zero)
+        {
+            AndroidJNI.DeleteGlobalRef(capturingObject);
+        }
         capturingObject = System.IntPtr.Zero;
     }
     public void Init()
@@ -117,6 +120,10 @@ public class AndroidRecordManager : MonoBehaviour
     {
         if (Application.isEditor == false)
         {
+            if (playerActivityContext != null)
+            {
+                playerActivityContext.Dispose();
+            }
             using (AndroidJavaClass playerActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
                 playerActivityContext = playerActivity.GetStatic<AndroidJavaObject>("currentActivity");
@@ -129,6 +136,7 @@ public class AndroidRecordManager : MonoBehaviour
             {
                 Debug.LogError("Can't find Capturing constructor.");
                 // An early return leaves capturingObject unset, so capturing never starts.
+                AndroidJNI.DeleteLocalRef(classID);
                 return;
             }
 
@@ -136,6 +144,7 @@ public class AndroidRecordManager : MonoBehaviour
             if (initCapturingMethodID == IntPtr.Zero)
             {
                 Debug.LogError("Can't find initCapturing() method.");
+                AndroidJNI.DeleteLocalRef(classID);
                 return;
             }
 
@@ -143,6 +152,7 @@ public class AndroidRecordManager : MonoBehaviour
             if (startCapturingMethodID == IntPtr.Zero)
             {
                 Debug.LogError("Can't find startCapturing() method.");
+                AndroidJNI.DeleteLocalRef(classID);
                 return;
             }
 
@@ -150,6 +160,7 @@ public class AndroidRecordManager : MonoBehaviour
             if (captureFrameMethodID == IntPtr.Zero)
             {
                 Debug.LogError("Can't find captureFrame() method.");
+                AndroidJNI.DeleteLocalRef(classID);
                 return;
             }
 
@@ -157,6 +168,7 @@ public class AndroidRecordManager : MonoBehaviour
             if (stopCapturingMethodID == IntPtr.Zero)
             {
                 Debug.LogError("Can't find stopCapturingMethodID() method.");
+                AndroidJNI.DeleteLocalRef(classID);
                 return;
             }
 
@@ -171,10 +183,15 @@ public class AndroidRecordManager : MonoBehaviour
             if (classInstance == IntPtr.Zero)
             {
                 Debug.LogError("--- Can't create Capturing object.");
+                AndroidJNI.DeleteLocalRef(classID);
                 return;
             }
             // The global reference keeps the Java object alive across frames after the local
-            // reference is released.
+            // reference is released; the one from an earlier start is deleted first.
+            if (this.capturingObject != IntPtr.Zero)
+            {
+                AndroidJNI.DeleteGlobalRef(this.capturingObject);
+            }
             this.capturingObject = AndroidJNI.NewGlobalRef(classInstance);
             AndroidJNI.DeleteLocalRef(classInstance);
 
@@ -204,9 +221,9 @@ public class AndroidRecordManager : MonoBehaviour
 
 
         jvalue[] param = new jvalue[4];
-        // Only Portrait counts as portrait; every other orientation, including Unknown and FaceUp,
-        // swaps width and height.
-        if (Input.deviceOrientation == DeviceOrientation.Portrait)
+        // Portrait, or an orientation that is neither landscape (Unknown, FaceUp...) on a portrait
+        // screen, keeps width and height; landscape swaps them.
+        if (Input.deviceOrientation == DeviceOrientation.Portrait || (Input.deviceOrientation != DeviceOrientation.LandscapeLeft && Input.deviceOrientation != DeviceOrientation.LandscapeRight && Screen.height > Screen.width))
         {
             param[0].i = this.videoWidth;
             param[1].i = this.videoHeight;
@@ -234,6 +251,7 @@ public class AndroidRecordManager : MonoBehaviour
         param2[0].l = AndroidJNI.NewStringUTF(this.videoDir + path);
         this.videoFullDir = Path.Combine(this.videoDir, path);
         AndroidJNI.CallVoidMethod(this.capturingObject, startCapturingMethodID, param2);
+        AndroidJNI.DeleteLocalRef(param2[0].l);
 
         this.startTime = Time.time;
         // Zero lets the first OnRenderImage after the start capture a frame straight away.
@@ -312,6 +330,7 @@ public class AndroidRecordManager : MonoBehaviour
     IEnumerator SavingTheVideo()
     {
         in_saveing_process = true;
+        string path = this.videoFullDir;
 
         Debug.Log("Starting Save The Captured Video");
 
@@ -323,17 +342,26 @@ public class AndroidRecordManager : MonoBehaviour
 
         // Polls every 0.5 s for up to about 3.5 s until the file exists, then hands the path on
         // whether or not the file is there.
-        while (timer <= Time_Out && !File.Exists(this.videoFullDir))
+        while (timer <= Time_Out && !File.Exists(path))
         {
             yield return new WaitForSeconds(0.5f);
             timer += 0.5f;
         }
 
+        // Cancle clears videoFullDir: a file the recorder finished late is deleted, not saved.
+        if (string.IsNullOrEmpty(this.videoFullDir))
+        {
+            if (File.Exists(path))
+            {
+                File.Delete(path);
+            }
+            yield break;
+        }
 
-        Debug.Log("File Path = " + videoFullDir);
+        Debug.Log("File Path = " + path);
 
         // ScreenshotManager.SaveExisting is given the path of the finished video file.
-        StartCoroutine(ScreenshotManager.SaveExisting(videoFullDir, true, "YEEEEEEEEEEES", false, true));
+        StartCoroutine(ScreenshotManager.SaveExisting(path, true, "YEEEEEEEEEEES", false, true));
     }
 
 

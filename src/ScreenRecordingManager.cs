@@ -147,6 +147,7 @@ public class ScreenRecordingManager : MonoBehaviour {
             if (andoid_record_manager == null && Application.HasUserAuthorization(UserAuthorization.Microphone))
             {
                 andoid_record_manager = Camera.main.gameObject.AddComponent<AndroidRecordManager>();
+                andoid_record_manager.Init();
             }
             yield return new WaitForEndOfFrame();
             if (andoid_record_manager != null)

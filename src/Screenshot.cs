@@ -156,12 +156,12 @@ public class Screenshot : MonoBehaviour
         // Timestamp to the second, so two saves in the same second get the same name and the later
         // one overwrites the earlier.
         string date = DateTime.Now.ToString("ddMMyyHHmmss");
-        string screenshotFilename = fileName + "_" + date + ".png";
+        string screenshotFilename = fileName + "_" + date + ".jpg";
         string path;
         if (Application.platform == RuntimePlatform.Android)
         {
             // Climbs four folders up from persistentDataPath to reach DCIM.
-            string relativePath = "/../../../../DCIM/Interiar" + screenshotFilename;
+            string relativePath = "/../../../../DCIM/Interiar/" + screenshotFilename;
 
             path = Application.persistentDataPath + relativePath;
             string directoryPath = Path.GetDirectoryName(path);

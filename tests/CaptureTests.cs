@@ -29,8 +29,8 @@ public class CaptureTests
         using (TestHost t = new TestHost())
         {
             t.Run("wait 0.1", "call Screenshot.Screenshot.TakeAShot", "click UI_AfterScreenShot/Save", "wait 0.1");
-            string file = Directory.GetFiles(Path.Combine(t.Data, "DCIM")).Single();
-            Assert.StartsWith("InteriarPhoto_", Path.GetFileName(file));
+            string file = Directory.GetFiles(Path.Combine(t.Data, "DCIM", "Interiar")).Single();
+            Assert.StartsWith("Photo_", Path.GetFileName(file));
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, File.ReadAllBytes(file).Take(2));
             Assert.Equal(Path.GetFullPath(file), Path.GetFullPath(ScreenshotManager.gallery.Single()));
             Assert.Equal(file, Path.GetFullPath(Screenshot.instance.lastSavedPath));
@@ -125,6 +125,18 @@ public class CaptureTests
             t.Run("wait 0.1", "click VideoPlayButton", "wait 1", "call ARCamera.AndroidRecordManager.Cancle");
             Assert.Empty(Directory.GetFiles(Path.Combine(t.Data, "DCIM"), "*.mp4"));
             Assert.Equal("", AndroidRecordManager.Instance.Save());
+            t.Run("wait 4");
+            Assert.Empty(ScreenshotManager.gallery);
+        }
+    }
+
+    [Fact]
+    public void ARecorderAddedAgainAfterDeInitRecordsWithTheVideoSettings()
+    {
+        using (TestHost t = new TestHost())
+        {
+            t.Run("wait 0.1", "call ScreenRecordingManager.ScreenRecordingManager.DeInit", "wait 0.1", "click VideoPlayButton", "wait 0.5", "click VideoStopButton");
+            Assert.StartsWith("video 720x1280 30 fps 10000 bps ", File.ReadAllText(Video(t)));
         }
     }
 
