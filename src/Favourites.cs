@@ -173,6 +173,11 @@ public class Favourites : MonoBehaviour
             loaded = true;
             jsc = ItemJsonStruct.CreateFromJSON(www.text);
         }
+        else
+        {
+            // Without an answer the saved favourites are kept and shown as they are.
+            jsc.items = FavItems.ToArray();
+        }
 
         UpdateItems = jsc.items;
         CompareResult();

@@ -12,6 +12,7 @@ public class PlacedItemInfo
     public string color;
     public float width;
     public float height;
+    public float depth;
     public int brand_id;
 
     public PlacedItemInfo(Item it)
@@ -25,6 +26,7 @@ public class PlacedItemInfo
         color = it.color;
         width = it.width;
         height = it.height;
+        depth = it.depth;
         brand_id = it.brand_id;
     }
 }

@@ -276,14 +276,15 @@ public class RequestMaker : MonoBehaviour
 
     public string HttpGet(string URI)
     {
-        System.Net.WebClient client = new System.Net.WebClient();
-
-        System.IO.Stream data = client.OpenRead(URI);
-        System.IO.StreamReader reader = new System.IO.StreamReader(data);
-        string s = reader.ReadToEnd();
-        data.Close();
-        reader.Close();
-        return s;
+        using (System.Net.WebClient client = new System.Net.WebClient())
+        using (System.IO.Stream data = client.OpenRead(URI))
+        using (System.IO.StreamReader reader = new System.IO.StreamReader(data))
+        {
+            string s = reader.ReadToEnd();
+            data.Close();
+            reader.Close();
+            return s;
+        }
     }
 
     IEnumerator RequestForSubcategories(string url, string catID = "", string brandID = "")

@@ -207,16 +207,16 @@ public class UIController : MonoBehaviour
         
         dName.text = it.name;
       
-        if (RequestMaker.Instance.Brands != null && RequestMaker.Instance.Subcats != null)
+        if (RequestMaker.Instance.Brands != null && RequestMaker.Instance.Subcats != null && RequestMaker.Instance.Subcats.Any(x => x.id.ToString() == curSCID))
         {
-            // Find returns null when no brand or subcategory matches, and .name then throws. The
-            // "/" output is "Brand/Subcategory" on the catalogue path and "Banner/Brand" on the
-            // banner path.
+            // A branch is taken only when its subcategory or banner is in the list, so Find has a
+            // match. The "/" output is "Brand/Subcategory" on the catalogue path and "Banner/Brand"
+            // on the banner path.
             dBrandSubName.text = RequestMaker.Instance.Brands.ToList().Find(x =>
                     x.id == it.brand_id).name + "/" +
                 RequestMaker.Instance.Subcats.ToList().Find(x => x.id.ToString() == curSCID).name;
         }
-        else if (RequestMaker.Instance.Brands != null && RequestMaker.Instance.Banners != null)
+        else if (RequestMaker.Instance.Brands != null && RequestMaker.Instance.Banners != null && RequestMaker.Instance.Banners.Any(x => x.id.ToString() == curBannerID))
         {
             dBrandSubName.text = RequestMaker.Instance.Banners.ToList().Find(x =>
                    x.id.ToString() == curBannerID).name + "/" +
@@ -231,8 +231,7 @@ public class UIController : MonoBehaviour
 
         dSizes.text += "Width: " + it.width + " cm\n\n";
         dSizes.text += "Height: " + it.height + " cm\n\n";
-        // The "Depth" line prints it.height, not a depth value.
-        dSizes.text += "Depth: " + it.height + " cm\n\n";
+        dSizes.text += "Depth: " + it.depth + " cm\n\n";
 
         dColors.text = String.Empty;
         if (!String.IsNullOrEmpty(it.color))
@@ -366,16 +365,16 @@ public class UIController : MonoBehaviour
     }
     public void aboutPartnershipClose()
     {
-        if(!isUiOpened)
-        {
-            partnership.SetActive(false);
-            about.SetActive(false);
-        }
+        partnership.SetActive(false);
+        about.SetActive(false);
         StartCoroutine(closeHelper());
         menuForAbout.SetActive(false);
         canvasHelperClose();
-        calibPlaneCanvas.SetActive(false);
-        ARUI.SetActive(false);
+        if(!isUiOpened)
+        {
+            calibPlaneCanvas.SetActive(false);
+            ARUI.SetActive(false);
+        }
     }
     private void canvasHelperOpen()
     {
@@ -466,9 +465,10 @@ public class UIController : MonoBehaviour
         }
         else
         {
-            // Before the first page, currentHelp is set to Count + 1, and the -= 1 below leaves it
-            // at Count. A later helpNext or helpBack would then index past the end of helps.
-            currentHelp = helps.Count + 1;
+            // Before the first page, help closes, and the -= 1 below brings currentHelp back to 0
+            // for the next time help opens, as helpNext does after the last page.
+            currentHelp = 1;
+            helpClose();
         }
         currentHelp -= 1;
     }
@@ -1075,16 +1075,29 @@ public class UIController : MonoBehaviour
             // LoadFromCacheOrDownload keys the cache on URL plus version, so a bundle is only
             // downloaded again when android_metadata_version changes. Until then the cached copy
             // is reused within the limits set in SetCachingParameters.
-            bundleWWW = WWW.LoadFromCacheOrDownload(it.android_metadata_url, it.android_metadata_version);
+            WWW www = WWW.LoadFromCacheOrDownload(it.android_metadata_url, it.android_metadata_version);
+            bundleWWW = www;
             bundleLoadStarted = true;
-            yield return bundleWWW;
+            yield return www;
             yield return new WaitForSeconds(.5f);
 
+            // A later OpenAR started its own load meanwhile: only the newest item is loaded.
+            if (bundleWWW != www)
+            {
+                www.Dispose();
+                yield break;
+            }
             if (bundleWWW.error != null)
             {
-                // If the download fails, the exception ends this coroutine. The flag is then left
-                // true and bundleWWW is never disposed, so Update keeps reading its progress.
-                throw new Exception("WWW download had an error:" + bundleWWW.error);
+                // If the download fails, the loading panel and progress are cleared and the
+                // request disposed before the exception ends this coroutine.
+                string error = bundleWWW.error;
+                bundleLoadStarted = false;
+                loadingP.SetActive(false);
+                loadingProgress.fillAmount = 0f;
+                bundleWWW.Dispose();
+                bundleWWW = null;
+                throw new Exception("WWW download had an error:" + error);
             }
             AssetBundle bundle = bundleWWW.assetBundle;
 
@@ -1233,7 +1246,9 @@ public class UIController : MonoBehaviour
         Debug.Log("request to google");
         yield return www;
         // Any request error counts as no connection. The response body is not inspected.
-        if (www.error != null)
+        bool failed = www.error != null;
+        www.Dispose();
+        if (failed)
         {
             action(false);
         }

@@ -24,16 +24,21 @@ public class ARTests
             t.Run("click \"ARItem 1\"", "wait 2");
             Assert.Equal("Glass table", ARController.Instance.currentItem.name);
             Assert.Equal("Glass table", UIController.Instance.loadedItem.name);
+            // Another entry chosen while a model still loads: only the last one chosen loads.
+            t.Run("click \"ARItem 1\"", "wait 0.1", "click \"ARItem 0\"", "wait 2");
+            Assert.Equal("Birch table", ARController.Instance.currentItem.name);
+            Assert.DoesNotContain("Exception", t.Log);
         }
     }
 
     [Fact]
-    public void FailedModelDownloadLeavesTheLoadingState()
+    public void FailedModelDownloadHidesTheLoadingPanel()
     {
         using (TestHost t = new TestHost(Server.Api))
         {
             t.OpenInAR("Outdoor", "Benches", "Prototype stool");
-            Assert.Contains("loadingProgress", t.Run("show loadingP"));
+            Assert.Contains("no active object loadingP", t.Run("show loadingP"));
+            Assert.Equal(0f, UIController.Instance.loadingProgress.fillAmount);
             Assert.True(ARController.Instance.currentItem == null);
             Assert.Contains("WWW download had an error:404 Not Found", t.Log);
         }
@@ -109,6 +114,16 @@ public class ARTests
     }
 
     [Fact]
+    public void InfoOfABannerItemAfterLeavingACategory()
+    {
+        using (TestHost t = new TestHost(Server.Api))
+        {
+            t.Run("wait 2", "click \"Living room\"", "wait 1", "click moveup", "wait 1", "click Banner0", "wait 1", "click \"Birch table/Pic\"", "wait 2", "click PlaceButton", "tap 540 960 2");
+            Assert.Contains("dBrandSubName \"Spring sale/Woodline\"", t.Run("click itemselected/Info", "show ItemInfo"));
+        }
+    }
+
+    [Fact]
     public void DoubleTapSelectsAnItemWhoseInfoAndSwatchesWork()
     {
         using (TestHost t = new TestHost(Server.Api))
@@ -119,7 +134,7 @@ public class ARTests
             string info = t.Run("click itemselected/Info", "show ItemInfo");
             Assert.Contains("dName \"Oslo sofa\"", info);
             Assert.Contains("dBrandSubName \"Nordhaus/Sofas\"", info);
-            Assert.Contains("dSizes \"Width: 210 cm\n\nHeight: 85 cm\n\nDepth: 85 cm", info);
+            Assert.Contains("dSizes \"Width: 210 cm\n\nHeight: 85 cm\n\nDepth: 95 cm", info);
             Assert.Contains("dColors \"#808080\n\n#1E3A5F", info);
             Assert.Contains("dProductPrice \"$ 899\"", info);
             Assert.Contains("dProductID \"SF-210\"", info);

@@ -180,6 +180,29 @@ public class CatalogueTests
     }
 
     [Fact]
+    public void FavouritesStayAndShowWhenTheRefreshFails()
+    {
+        using (TestHost t = new TestHost())
+        {
+            string file = Path.Combine(Application.persistentDataPath, "favourites.in");
+            File.WriteAllText(file, "{\"items\":[{\"id\":1,\"name\":\"Oslo sofa\"}]}");
+            Assert.Contains("FavButton(Clone)", t.Run("wait 2", "show favContainer"));
+            Assert.Contains("\"name\":\"Oslo sofa\"", File.ReadAllText(file));
+        }
+    }
+
+    [Fact]
+    public void BackOnTheFirstHelpPageClosesHelp()
+    {
+        using (TestHost t = new TestHost())
+        {
+            t.Run("wait 0.1", "click bottom/HelpButton", "call UIController.UIController.helpBack");
+            Assert.Null(t.Find("Help0"));
+            Assert.Contains("Help page 2", t.Run("click bottom/HelpButton", "call UIController.UIController.helpNext", "show Help1"));
+        }
+    }
+
+    [Fact]
     public void BuyOpensTheOrderAddress()
     {
         using (TestHost t = new TestHost(Server.Api))
