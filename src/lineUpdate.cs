@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class lineUpdate : MonoBehaviour
@@ -61,9 +62,9 @@ public class lineUpdate : MonoBehaviour
             // Moves the label 0.06 units along -z off the line's midpoint.
             txt3D.transform.position -= new Vector3(0, 0, 0.06f);
 
-            string a = Vector3.Distance(point0.transform.position, point1.transform.position).ToString();
-            // Keeps two decimals by cutting the text, not rounding: "1.23456" gives "1.23". With
-            // no dot, IndexOf gives -1 and Remove(2) keeps the first two characters.
+            string a = Vector3.Distance(point0.transform.position, point1.transform.position).ToString("0.00######", CultureInfo.InvariantCulture);
+            // Keeps two decimals by cutting the text, not rounding: "1.23456" gives "1.23" and 1
+            // gives "1.00".
             txt3D.GetComponent<TextMesh>().text = a.Remove(a.IndexOf(".") + 3);
             txt = false;
         }

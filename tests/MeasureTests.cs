@@ -147,6 +147,25 @@ public class MeasureTests
     }
 
     [Fact]
+    public void TextsKeepTwoDecimalsAndTheDotInACommaCulture()
+    {
+        using (TestHost t = Measuring())
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Point(t, 0.5f, 0.5f);
+            Point(t, 2f, 0.5f);
+            Assert.Equal("1.50", Hello.textGameobject[0].GetComponent<TextMesh>().text);
+            t.Run("pose 2.02 1.5 1.5 90 0");
+            Assert.Equal("91.", Hello.angelText.text);
+            Point(t, 2.1f, 1.5f);
+            Point(t, 0.6f, 1.5f);
+            Point(t, 0.51f, 0.52f);
+            Assert.Equal("S1=1.50\n", Hello.txtArea.text);
+            Assert.Equal("1.50", Hello.planeForarea[0].transform.GetChild(0).GetComponent<TextMesh>().text);
+        }
+    }
+
+    [Fact]
     public void DeleteLineRemovesTheLastPointWithItsLineAndLabel()
     {
         using (TestHost t = Measuring())
@@ -191,6 +210,7 @@ public class MeasureTests
             Point(t, 1.62f, 0.53f);
             Point(t, 1.65f, 1.71f);
             GameObject label = Hello.textGameobject[1];
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             t.Run("pose 1.65 1.5 1.71 90 0");
             Input.Enqueue(new Touch { position = new Vector2(540, 960), phase = TouchPhase.Began, tapCount = 1 });
             Input.Enqueue(new Touch { position = new Vector2(640, 960), deltaPosition = new Vector2(100, 0), phase = TouchPhase.Moved });

@@ -1,6 +1,7 @@
 using GoogleARCore;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -115,6 +116,12 @@ namespace GoogleARCore.Examples.HelloAR
             // lineBool. The solid line starts hidden until an angle has been computed.
             if (lineBool)
             {
+                // The previous preview lines are destroyed before new ones are made.
+                if (line1 != null)
+                {
+                    Destroy(line1.gameObject);
+                    Destroy(line2.gameObject);
+                }
                 line1 = Instantiate(lineRenderer).GetComponent<LineRenderer>();
                 line2 = Instantiate(dottedLineRenderer).GetComponent<LineRenderer>();
                 line1.gameObject.SetActive(false);
@@ -152,7 +159,7 @@ namespace GoogleARCore.Examples.HelloAR
                     float cosA = -(Mathf.Pow(BC, 2) - Mathf.Pow(AB, 2) - Mathf.Pow(C, 2)) / (2 * AB * C);
                     var cosaa1 = Mathf.Acos(cosA) * Mathf.Rad2Deg;
 
-                    string aa1s = cosaa1.ToString();
+                    string aa1s = cosaa1.ToString("0.0######", CultureInfo.InvariantCulture);
                     Debug.LogError(angel15off);
                     Debug.Log(angelForLine);
                     // Snapping mode: the segment is only committed to the solid line when the
@@ -171,9 +178,8 @@ namespace GoogleARCore.Examples.HelloAR
                             line1.gameObject.SetActive(true);
                         }
 
-                        // Drops everything after the decimal point, so 47.83 is shown as "47.". A
-                        // value with no "." gives IndexOf -1, so Remove(0) clears the text. The
-                        // separator depends on the current culture's number format.
+                        // Drops everything after the decimal point, so 47.83 is shown as "47." and 90
+                        // as "90."; the text always has a "." whatever the phone's culture.
                         angelText.text = aa1s.Remove(aa1s.IndexOf(".") + 1);
                         pointBool = false;
                     }
@@ -488,12 +494,11 @@ namespace GoogleARCore.Examples.HelloAR
                                     areaNumberForText++;
                                     s += item;
 
-                                    string sf1 = item.ToString();
+                                    string sf1 = item.ToString("0.00######", CultureInfo.InvariantCulture);
                                     if (item != 0)
                                     {
                                         // Trims each area to two decimals, for example 12.3456
-                                        // becomes "12.34". A value with fewer than two decimals or
-                                        // no "." would make Remove throw or clear the text.
+                                        // becomes "12.34" and 1.5 "1.50".
                                         txtArea.text += "S" + areaNumberForText + "=" + sf1.Remove(sf1.IndexOf(".") + 3) + "\n";
                                     }
                                 }
@@ -609,14 +614,16 @@ namespace GoogleARCore.Examples.HelloAR
 
 
             textofDistance.transform.position -= new Vector3(0, 0, 0.06f);
-            // Length in metres trimmed to two decimals, with the same separator and short-value
-            // limits as the area text.
-            textofDistance.GetComponent<TextMesh>().text = Vector3.Distance(rullPoint[k1].transform.position, rullPoint[k2].transform.position).ToString().Remove(Vector3.Distance(rullPoint[k1].transform.position, rullPoint[k2].transform.position).ToString().IndexOf(".") + 3);
+            // Length in metres trimmed to two decimals, as the area text.
+            textofDistance.GetComponent<TextMesh>().text = Vector3.Distance(rullPoint[k1].transform.position, rullPoint[k2].transform.position).ToString("0.00######", CultureInfo.InvariantCulture).Remove(Vector3.Distance(rullPoint[k1].transform.position, rullPoint[k2].transform.position).ToString("0.00######", CultureInfo.InvariantCulture).IndexOf(".") + 3);
         }
         public void DeleteLine()
         {
-            // The lists are always non-null, so this check does not protect against an empty list.
-            // With no points, Count - 1 is -1 and the index throws.
+            // With no points there is nothing to delete, and the counters stay as they are.
+            if (rullPoint.Count == 0)
+            {
+                return;
+            }
             if (rullPoint != null && lineGameobject != null)
             {
                 Destroy(rullPoint[rullPoint.Count - 1].gameObject);
@@ -813,8 +820,11 @@ namespace GoogleARCore.Examples.HelloAR
                 pin.transform.GetChild(0).GetComponent<MeshRenderer>().enabled = false;
                 planeClon.GetComponent<MeshRenderer>().enabled = true;
                 plane.transform.position = Vector3.zero;
-                Destroy(line1);
-                Destroy(line2);
+                if (line1 != null)
+                {
+                    Destroy(line1.gameObject);
+                    Destroy(line2.gameObject);
+                }
                 lineBool = true;
 
                 plane = planeClon;
@@ -962,7 +972,7 @@ namespace GoogleARCore.Examples.HelloAR
                         var areaO = area2[area2.Count - 1].ToString();
                         // Reads the last entry of area. This must run before newArea clears that
                         // list.
-                        s.transform.GetChild(0).gameObject.GetComponent<TextMesh>().text = area[area.Count - 1].ToString().Remove(area[area.Count - 1].ToString().IndexOf(".") + 3);
+                        s.transform.GetChild(0).gameObject.GetComponent<TextMesh>().text = area[area.Count - 1].ToString("0.00######", CultureInfo.InvariantCulture).Remove(area[area.Count - 1].ToString("0.00######", CultureInfo.InvariantCulture).IndexOf(".") + 3);
                         var aboutX = s.GetComponent<MeshRenderer>().bounds.max;
                         // The preview camera height is taken from the largest world bound
                         // coordinate, divided by 1.2.
