@@ -27,9 +27,8 @@ public class LookAtTransform : MonoBehaviour
     }
     public void SetSceneCameraAsTargetTransform(bool useSceneCameraAsTargetTr)
     {
-        // This checks the current flag before it is updated, so the camera is assigned only when
-        // the flag was already true.
-        if (UseSceneCameraAsTargetTransform == true)
+        // The camera becomes the target when the new flag is true.
+        if (useSceneCameraAsTargetTr == true)
         {
             targetTransform = Camera.main.transform;
         }
@@ -53,8 +52,7 @@ public class LookAtTransform : MonoBehaviour
 
     void Start()
     {
-        // Calling the setter with the flag already true makes its check pass, so the main camera
-        // becomes the target.
+        // With the flag set before Start, the main camera becomes the target.
         if (UseSceneCameraAsTargetTransform == true)
         {
             SetSceneCameraAsTargetTransform(true);

@@ -39,13 +39,13 @@ public class RandomizeNumbers : MonoBehaviour
                 OverrideArrayContentWithNumbersRange();
             }
         }
-        // The array needs at least three entries; with two or fewer, nothing is picked and no
-        // event fires.
-        if (numbersToBeRandomized != null && numbersToBeRandomized.Length > 2)
+        // Any non-empty array gives a pick; an empty one picks nothing and fires no event.
+        if (numbersToBeRandomized != null && numbersToBeRandomized.Length > 0)
         {
             int randIndex = UnityEngine.Random.Range(0, numbersToBeRandomized.Length);
             GetRandomizedNumber = numbersToBeRandomized[randIndex];
-            if (allowRepeating == true)
+            // Without repeats, the same value is not picked twice in a row where another exists.
+            if (allowRepeating == false && numbersToBeRandomized.Length > 1)
             {
                 // Despite the field name, prevRandomIndex holds the last picked value rather than
                 // an index.

@@ -51,6 +51,11 @@ public class TimerModul : MonoBehaviour
             yield return new WaitForSeconds(stepTime);
             targetTime -= stepTime;
             GetCurrentTime = targetTime;
+            if (targetTime <= 0)
+            {
+                // The countdown is over, so a later StopTimer interrupts nothing.
+                timerCoroutine = null;
+            }
             if (OnTimerStepDone != null)
             {
                 OnTimerStepDone.Invoke();
@@ -61,6 +66,7 @@ public class TimerModul : MonoBehaviour
     IEnumerator ITimer(float targetTime)
     {
         yield return new WaitForSeconds(targetTime); 
+        timerCoroutine = null;
         if(OnTimerReached != null)
         {
             OnTimerReached.Invoke();
@@ -68,11 +74,12 @@ public class TimerModul : MonoBehaviour
     }
 
     public void StopTimer() {
-        // timerCoroutine is never cleared, so a later StopTimer still raises OnTimerInterupted
-        // even after the timer has finished.
+        // timerCoroutine is cleared when a timer finishes or is stopped, so OnTimerInterupted is
+        // raised only for a running timer.
         if (timerCoroutine != null)
         {
             StopCoroutine(timerCoroutine);
+            timerCoroutine = null;
             if(OnTimerInterupted != null)
             {
                 OnTimerInterupted.Invoke();

@@ -77,24 +77,31 @@ public class ComponentTests
     }
 
     [Fact]
-    public void RandomizeNumbersNeedsThreeEntriesAndPicksEveryValueOfItsRangeWithoutRepeatsWhenAsked()
+    public void RandomizeNumbersPicksFromFewEntriesAndEveryValueOfItsRangeWithoutRepeatsUnlessAllowed()
     {
         using (TestHost t = WithDisplay())
         {
-            t.Run("new R", "add R RandomizeNumbers", "set R.RandomizeNumbers.numbersToBeRandomized 7,8",
-                "listen R.RandomizeNumbers.OnRandomDone Shown.ValueDisplayer.DisplayText R", "call R.RandomizeNumbers.RandomizeBetweenNumbers");
-            Assert.Equal("", Shown(t));
-            t.Run("set R.RandomizeNumbers.useNumbersRangeForRandimizing true", "set R.RandomizeNumbers.randomNumbersRange.startRandomFrom 2",
-                "set R.RandomizeNumbers.randomNumbersRange.startRandomTo 5");
+            t.Run("new R", "add R RandomizeNumbers", "set R.RandomizeNumbers.numbersToBeRandomized 7",
+                "listen R.RandomizeNumbers.OnRandomDone Shown.ValueDisplayer.DisplayText R", "call R.RandomizeNumbers.RandomizeBetweenNumbers",
+                "call Shown.ValueDisplayer.RemoveExistigText", "call R.RandomizeNumbers.RandomizeBetweenNumbers");
+            Assert.Equal("7", Shown(t));
             var picked = new System.Collections.Generic.List<string>();
-            for (int i = 0; i < 80; i++)
+            t.Run("set R.RandomizeNumbers.numbersToBeRandomized 7,8", "set R.RandomizeNumbers.allowRepeating true");
+            for (int i = 0; i < 40; i++)
             {
-                if (i == 40) t.Run("set R.RandomizeNumbers.allowRepeating true");
                 t.Run("call R.RandomizeNumbers.RandomizeBetweenNumbers");
                 picked.Add(Shown(t));
-                if (i > 40) Assert.NotEqual(picked[i - 1], picked[i]);
             }
-            Assert.Equal(new[] { "2", "3", "4", "5" }, picked.Take(40).Distinct().OrderBy(v => v));
+            Assert.Contains(Enumerable.Range(1, 39), i => picked[i - 1] == picked[i]);
+            t.Run("set R.RandomizeNumbers.allowRepeating false", "set R.RandomizeNumbers.useNumbersRangeForRandimizing true",
+                "set R.RandomizeNumbers.randomNumbersRange.startRandomFrom 2", "set R.RandomizeNumbers.randomNumbersRange.startRandomTo 5");
+            picked.Clear();
+            for (int i = 0; i < 40; i++)
+            {
+                t.Run("call R.RandomizeNumbers.RandomizeBetweenNumbers");
+                picked.Add(Shown(t));
+                if (i > 0) Assert.NotEqual(picked[i - 1], picked[i]);
+            }
             Assert.Equal(new[] { "2", "3", "4", "5" }, picked.Distinct().OrderBy(v => v));
         }
     }
@@ -157,6 +164,9 @@ public class ComponentTests
             t.Run("new M", "new Watcher", "set Watcher.Transform.position 0,1.5,4", "add M LookAtTransform",
                 "set M.LookAtTransform.UseSceneCameraAsTargetTransform true", "set M.LookAtTransform.lookingTransforms.0 Watcher", "wait 0.04");
             Assert.Equal(Quaternion.Euler(0, 180, 0), t.Find("Watcher").transform.rotation);
+            t.Run("new N", "new Watcher2", "set Watcher2.Transform.position 0,1.5,4", "add N LookAtTransform", "set N.LookAtTransform.lookingTransforms.0 Watcher2",
+                "call N.LookAtTransform.SetSceneCameraAsTargetTransform true", "wait 0.04");
+            Assert.Equal(Quaternion.Euler(0, 180, 0), t.Find("Watcher2").transform.rotation);
             t.Run("new F", "set F.Transform.position 0,3,3", "add F FolowCamera", "set F.FolowCamera.cam ARCamera", "wait 0.04");
             Assert.Equal(Quaternion.Euler(0, 180, 0), t.Find("F").transform.rotation);
         }
