@@ -336,7 +336,9 @@ public partial class ARController : MonoBehaviour
         GoogleARCore.Examples.HelloAR.HelloARController.instance.animControl(false);
         EasyTouch.On_DoubleTap -= On_DoubleTap;
         EasyTouch.On_DoubleTap += On_DoubleTap;
+        EasyTouch.On_Twist -= On_Twist;
         EasyTouch.On_Twist += On_Twist;
+        EasyTouch.On_TwistEnd -= On_TwistEnd;
         EasyTouch.On_TwistEnd += On_TwistEnd;
         quickDrag.isOnTouch = true;
         quickDrag.isStopOncollisionEnter = true;

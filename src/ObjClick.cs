@@ -14,7 +14,11 @@ public class ObjClick : MonoBehaviour
     private void OnMouseDown()
     {
         Touch touch = new Touch();
-        touch = Input.GetTouch(0);
+        // A mouse click comes with no touch, and then counts as no single tap.
+        if (Input.touchCount > 0)
+        {
+            touch = Input.GetTouch(0);
+        }
         // Only a single tap toggles the object, and only when the tap did not come from the
         // select-item button; in that case the flag is reset instead.
         if (touch.tapCount == 1 && !ARController.Instance.selectItemButton)
