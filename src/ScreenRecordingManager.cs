@@ -252,11 +252,12 @@ public class ScreenRecordingManager : MonoBehaviour {
             //---Auto Stop Recording After The Given "Max Time"---//
             if (minutes < 0)
             {
-                // Unlike the permission failure path, MainMenuButton is not reactivated here.
+                // As on the permission failure path, the hidden UI comes back with the main menu button.
                 StopRecord();
                 Video_Capturing_Elements.SetActive(false);
                 UI.SetActive(true);
                 other_elements.SetActive(true);
+                MainMenuButton.SetActive(true);
                 yield break;
             }
         }       

@@ -95,6 +95,7 @@ public class CaptureTests
             Assert.NotNull(t.Find("VideoPlayButton"));
             Assert.NotNull(t.Find("bottom"));
             Assert.NotNull(t.Find("other_elements"));
+            Assert.NotNull(t.Find("MainMenuButton"));
             Assert.Null(t.Find("Video_Capturing_Elements"));
             t.Run("click VideoPlayButton");
             Assert.NotNull(t.Find("Video_Capturing_Elements"));
