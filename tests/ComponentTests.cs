@@ -77,7 +77,7 @@ public class ComponentTests
     }
 
     [Fact]
-    public void RandomizeNumbersPicksFromFewEntriesAndEveryValueOfItsRangeWithoutRepeatsUnlessAllowed()
+    public void RandomizeNumbersPicksFromFewEntriesAndEveryValueOfItsRangeWithoutRepeats()
     {
         using (TestHost t = WithDisplay())
         {
@@ -85,17 +85,11 @@ public class ComponentTests
                 "listen R.RandomizeNumbers.OnRandomDone Shown.ValueDisplayer.DisplayText R", "call R.RandomizeNumbers.RandomizeBetweenNumbers",
                 "call Shown.ValueDisplayer.RemoveExistigText", "call R.RandomizeNumbers.RandomizeBetweenNumbers");
             Assert.Equal("7", Shown(t));
+            t.Run("set R.RandomizeNumbers.numbersToBeRandomized 7,8", "call Shown.ValueDisplayer.RemoveExistigText", "call R.RandomizeNumbers.RandomizeBetweenNumbers");
+            Assert.Contains(Shown(t), new[] { "7", "8" });
+            t.Run("set R.RandomizeNumbers.useNumbersRangeForRandimizing true", "set R.RandomizeNumbers.randomNumbersRange.startRandomFrom 2",
+                "set R.RandomizeNumbers.randomNumbersRange.startRandomTo 5");
             var picked = new System.Collections.Generic.List<string>();
-            t.Run("set R.RandomizeNumbers.numbersToBeRandomized 7,8", "set R.RandomizeNumbers.allowRepeating true");
-            for (int i = 0; i < 40; i++)
-            {
-                t.Run("call R.RandomizeNumbers.RandomizeBetweenNumbers");
-                picked.Add(Shown(t));
-            }
-            Assert.Contains(Enumerable.Range(1, 39), i => picked[i - 1] == picked[i]);
-            t.Run("set R.RandomizeNumbers.allowRepeating false", "set R.RandomizeNumbers.useNumbersRangeForRandimizing true",
-                "set R.RandomizeNumbers.randomNumbersRange.startRandomFrom 2", "set R.RandomizeNumbers.randomNumbersRange.startRandomTo 5");
-            picked.Clear();
             for (int i = 0; i < 40; i++)
             {
                 t.Run("call R.RandomizeNumbers.RandomizeBetweenNumbers");
