@@ -120,10 +120,8 @@ public class AndroidRecordManager : MonoBehaviour
     {
         if (Application.isEditor == false)
         {
-            if (playerActivityContext != null)
-            {
-                playerActivityContext.Dispose();
-            }
+            // The activity and the Capturing object of an earlier start are released first.
+            DeInit();
             using (AndroidJavaClass playerActivity = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
                 playerActivityContext = playerActivity.GetStatic<AndroidJavaObject>("currentActivity");
@@ -187,11 +185,7 @@ public class AndroidRecordManager : MonoBehaviour
                 return;
             }
             // The global reference keeps the Java object alive across frames after the local
-            // reference is released; the one from an earlier start is deleted first.
-            if (this.capturingObject != IntPtr.Zero)
-            {
-                AndroidJNI.DeleteGlobalRef(this.capturingObject);
-            }
+            // reference is released.
             this.capturingObject = AndroidJNI.NewGlobalRef(classInstance);
             AndroidJNI.DeleteLocalRef(classInstance);
 
