@@ -28,8 +28,8 @@ namespace GoogleARCore.Examples.HelloAR
         public bool lineStop = false;
         public RawImage[] buttonSp;
         public Dropdown angelD;
-        Color a = new Color(0.5f, 0.5f, 0.5f);
-        private int k = 0;
+        Color grayButtonColor = new Color(0.5f, 0.5f, 0.5f);
+        private int touchFrameCount = 0;
         public DetectedPlaneType planeType;
         public GameObject floor, ceilInfo, floorInfo;
 
@@ -40,7 +40,7 @@ namespace GoogleARCore.Examples.HelloAR
         public GameObject rullObj;
         public LineRenderer lineRenderer, dottedLineRenderer;
         public int numberPoint, numberArray;
-        float s;
+        float areaSum;
         public Material mat;
         public GameObject lineParent;
         public int areaNumberForText;
@@ -82,10 +82,10 @@ namespace GoogleARCore.Examples.HelloAR
         /// <summary>
         /// Turning snapping on also switches point placement to the snapped secondPlane position.
         /// </summary>
-        public void planeBoolChange(bool a)
+        public void planeBoolChange(bool snap)
         {
-            angel15off = a;
-            if (a)
+            angel15off = snap;
+            if (snap)
             {
                 planeBool = false;
             }
@@ -98,17 +98,17 @@ namespace GoogleARCore.Examples.HelloAR
         /// <summary>
         /// Grays out all buttons and highlights the chosen one. The index must lie within buttonSp.
         /// </summary>
-        public void buttonColorChange(int buttonAreyNum)
+        public void buttonColorChange(int buttonIndex)
         {
             foreach (var item in buttonSp)
             {
-                item.color = a;
+                item.color = grayButtonColor;
             }
-            buttonSp[buttonAreyNum].color = Color.black;
+            buttonSp[buttonIndex].color = Color.black;
         }
-        public void angelOfLine(int a)
+        public void angelOfLine(int angle)
         {
-            angelForLine = a;
+            angelForLine = angle;
         }
         public void lineUpdatControl()
         {
@@ -157,16 +157,16 @@ namespace GoogleARCore.Examples.HelloAR
                     // makes the division undefined, and rounding can push cosA slightly outside
                     // [-1, 1], where Acos returns NaN.
                     float cosA = -(Mathf.Pow(BC, 2) - Mathf.Pow(AB, 2) - Mathf.Pow(C, 2)) / (2 * AB * C);
-                    var cosaa1 = Mathf.Acos(cosA) * Mathf.Rad2Deg;
+                    var angle = Mathf.Acos(cosA) * Mathf.Rad2Deg;
 
-                    string aa1s = cosaa1.ToString("0.0######", CultureInfo.InvariantCulture);
+                    string angleText = angle.ToString("0.0######", CultureInfo.InvariantCulture);
                     Debug.LogError(angel15off);
                     Debug.Log(angelForLine);
                     // Snapping mode: the segment is only committed to the solid line when the
                     // angle is within 1 degree above a multiple of angelForLine. For example, with
                     // a step of 15, angles of 45.0 to 45.99 qualify and 44.9 does not. A step of 0
                     // makes the modulo NaN, so snapping never triggers.
-                    if (cosaa1 % angelForLine < 1f && angel15off)
+                    if (angle % angelForLine < 1f && angel15off)
                     {
                         // lineStop tells moveC to copy the cursor into secondPlane, and rull then
                         // places the next point there instead of at the raw hit while planeBool is
@@ -180,7 +180,7 @@ namespace GoogleARCore.Examples.HelloAR
 
                         // Drops everything after the decimal point, so 47.83 is shown as "47." and 90
                         // as "90."; the text always has a "." whatever the phone's culture.
-                        angelText.text = aa1s.Remove(aa1s.IndexOf(".") + 1);
+                        angelText.text = angleText.Remove(angleText.IndexOf(".") + 1);
                         pointBool = false;
                     }
                     else if (!angel15off)
@@ -190,7 +190,7 @@ namespace GoogleARCore.Examples.HelloAR
                         {
                             line1.gameObject.SetActive(true);
                         }
-                        angelText.text = aa1s.Remove(aa1s.IndexOf(".") + 1);
+                        angelText.text = angleText.Remove(angleText.IndexOf(".") + 1);
                         Debug.LogError("mtaa");
                     }
                     else
@@ -206,16 +206,16 @@ namespace GoogleARCore.Examples.HelloAR
                 }
             }
         }
-        public void changeMat(bool b)
+        public void changeMat(bool transparent)
         {
             if (ARController.Instance.myGameObjects.Count > 0)
             {
                 foreach (var item in ARController.Instance.myGameObjects)
                 {
-                    foreach (var item2 in item.GetComponentInChildren<MeshRenderer>().materials)
+                    foreach (var material in item.GetComponentInChildren<MeshRenderer>().materials)
                     {
                         MaterialProparties mp = new MaterialProparties();
-                        mp.ApplyValues(item2, b);
+                        mp.ApplyValues(material, transparent);
                         Debug.LogError("111");
                     }
                 }
@@ -246,13 +246,9 @@ namespace GoogleARCore.Examples.HelloAR
         public void _InstantiateOnTouch()
         {
 
-            if (Input.touchCount > 0)
-            {
-                Touch t = Input.GetTouch(0);
-            }
             if (Input.touchCount != 0)
             {
-                k++;
+                touchFrameCount++;
                 _Rotate();
             }
         }
@@ -314,22 +310,22 @@ namespace GoogleARCore.Examples.HelloAR
                     }
                     else
                     {
-                        GameObject aP;
+                        GameObject prefab;
                         if (hit.Trackable is FeaturePoint)
                         {
-                            aP = ARController.Instance.currentItem;
+                            prefab = ARController.Instance.currentItem;
                             if (ARController.Instance.currentSurface == ARController.Surface.Ceiling)
                             {
-                                aP.gameObject.transform.GetChild(0).localEulerAngles = new Vector3(180f, 0f, 0f);
+                                prefab.gameObject.transform.GetChild(0).localEulerAngles = new Vector3(180f, 0f, 0f);
 
                             }
                         }
                         else
                         {
-                            aP = ARController.Instance.currentItem;
+                            prefab = ARController.Instance.currentItem;
                             if (ARController.Instance.currentSurface == ARController.Surface.Ceiling)
                             {
-                                aP.gameObject.transform.GetChild(0).localEulerAngles = new Vector3(180f, 0f, 0f);
+                                prefab.gameObject.transform.GetChild(0).localEulerAngles = new Vector3(180f, 0f, 0f);
 
                             }
                         }
@@ -338,25 +334,25 @@ namespace GoogleARCore.Examples.HelloAR
                         // surface.
                         ARController.Instance.cloneItem(new Vector3(hit.Pose.position.x, hit.Pose.position.y + 0.007f, hit.Pose.position.z), hit.Pose.rotation);
 
-                        var ss = ARController.Instance.clon;
+                        var placed = ARController.Instance.clon;
 
                         if (!ARController.Instance.clon)
                         {
-                            ss = Instantiate(aP, hit.Pose.position, hit.Pose.rotation);
+                            placed = Instantiate(prefab, hit.Pose.position, hit.Pose.rotation);
                         }
 
                         if (UIController.Instance.portalB)
                         {
-                            ss.transform.eulerAngles = new Vector3(ss.transform.eulerAngles.x, ss.transform.eulerAngles.y + 180f, ss.transform.eulerAngles.z);
+                            placed.transform.eulerAngles = new Vector3(placed.transform.eulerAngles.x, placed.transform.eulerAngles.y + 180f, placed.transform.eulerAngles.z);
 
                             Debug.LogError(444444);
                         }
-                        ss.gameObject.SetActive(true);
+                        placed.gameObject.SetActive(true);
                         scanIcon.SetActive(false);
                         if (!UIController.Instance.portalB)
                         {
 
-                            ShadowProjector.CreateShadowProjector(ss.transform.GetChild(0).GetComponent<BoxCollider>().size, Vector3.zero, ss.transform.GetChild(0).transform, ss.transform.GetChild(0).transform);
+                            ShadowProjector.CreateShadowProjector(placed.transform.GetChild(0).GetComponent<BoxCollider>().size, Vector3.zero, placed.transform.GetChild(0).transform, placed.transform.GetChild(0).transform);
                         }
 
                     }
@@ -379,9 +375,9 @@ namespace GoogleARCore.Examples.HelloAR
             floor.SetActive(false);
         }
 
-        public void animControl(bool b)
+        public void animControl(bool open)
         {
-            anim.SetBool("open", b);
+            anim.SetBool("open", open);
         }
 
         /// <summary>
@@ -422,26 +418,26 @@ namespace GoogleARCore.Examples.HelloAR
 
                 if (Frame.Raycast(objPos.transform.position.x, objPos.transform.position.y, raycastFilter, out hit))
                 {
-                    GameObject aP;
+                    GameObject prefab;
                     if (hit.Trackable is FeaturePoint)
                     {
-                        aP = rullObj;
+                        prefab = rullObj;
                     }
                     else
                     {
-                        aP = rullObj;
+                        prefab = rullObj;
                     }
-                    var andyPlane = aP;
+                    GameObject point;
                     Debug.Log(planeBool);
                     // Points after the second one use the snapped secondPlane position while
                     // planeBool is false, meaning snapping is on.
                     if (planeBool || numberPoint < 2)
                     {
-                        andyPlane = Instantiate(aP, hit.Pose.position, hit.Pose.rotation);
+                        point = Instantiate(prefab, hit.Pose.position, hit.Pose.rotation);
                     }
                     else
                     {
-                        andyPlane = Instantiate(aP, secondPlane.transform.position, hit.Pose.rotation);
+                        point = Instantiate(prefab, secondPlane.transform.position, hit.Pose.rotation);
                     }
                     metrBool = true;
                     // The first point ever placed becomes the origin of allObj, which then parents
@@ -450,16 +446,16 @@ namespace GoogleARCore.Examples.HelloAR
                     {
                         ofamanesime = false;
 
-                        allObj.transform.position = andyPlane.transform.position;
+                        allObj.transform.position = point.transform.position;
                     }
-                    andyPlane.transform.SetParent(allObj);
+                    point.transform.SetParent(allObj);
                     if (numberPoint <= 0)
                     {
-                        andyPlane.GetComponent<MeshRenderer>().material = mat;
+                        point.GetComponent<MeshRenderer>().material = mat;
                     }
-                    hh(andyPlane);
-                    rullPoint.Add(andyPlane);
-                    rullPoint2.Add(andyPlane);
+                    hh(point);
+                    rullPoint.Add(point);
+                    rullPoint2.Add(point);
                     numberPoint++;
                     if (numberPoint >= 2)
                     {
@@ -471,8 +467,8 @@ namespace GoogleARCore.Examples.HelloAR
                         // its area is recorded, and the lists are reset for the next area.
                         if (Vector3.Distance(rullPoint[0].transform.position, rullPoint[numberPoint - 1].transform.position) < 0.23 && numberPoint > 3)
                         {
-                            andyPlane.transform.position = rullPoint[0].transform.position;
-                            andyPlane.SetActive(false);
+                            point.transform.position = rullPoint[0].transform.position;
+                            point.SetActive(false);
                             if (numberPoint >= 4)
                             {
                                 area.Add(AreaFind(numberArray));
@@ -486,23 +482,22 @@ namespace GoogleARCore.Examples.HelloAR
                                 numberArray = numberPoint;
                                 areaNum.Add(numberArray);
                                 areaNum2.Add(numberArray);
-                                s = 0;
+                                areaSum = 0;
                                 txtArea.text = string.Empty;
                                 areaNumberForText = 0;
                                 foreach (var item in area2)
                                 {
                                     areaNumberForText++;
-                                    s += item;
+                                    areaSum += item;
 
-                                    string sf1 = item.ToString("0.00######", CultureInfo.InvariantCulture);
+                                    string areaText = item.ToString("0.00######", CultureInfo.InvariantCulture);
                                     if (item != 0)
                                     {
                                         // Trims each area to two decimals, for example 12.3456
                                         // becomes "12.34" and 1.5 "1.50".
-                                        txtArea.text += "S" + areaNumberForText + "=" + sf1.Remove(sf1.IndexOf(".") + 3) + "\n";
+                                        txtArea.text += "S" + areaNumberForText + "=" + areaText.Remove(areaText.IndexOf(".") + 3) + "\n";
                                     }
                                 }
-                                string sf = s.ToString();
                                 if (!txtArea.isActiveAndEnabled)
                                 {
                                     txtArea.gameObject.SetActive(true);
@@ -561,36 +556,36 @@ namespace GoogleARCore.Examples.HelloAR
             HedgehogTeam.EasyTouch.EasyTouch.On_DragEnd -= ARController.Instance.On_DragEnd;
             HedgehogTeam.EasyTouch.EasyTouch.On_DragEnd += ARController.Instance.On_DragEnd;
         }
-        public void rullControl(int k1, int k2)
+        public void rullControl(int startIndex, int endIndex)
         {
-            LineRenderer s = Instantiate(lineRenderer).GetComponent<LineRenderer>();
+            LineRenderer segment = Instantiate(lineRenderer).GetComponent<LineRenderer>();
             var textofDistance = Instantiate(text3DForSize);
-            rullPoint[k2].AddComponent<lineUpdate>();
-            rullPoint[k2].GetComponent<lineUpdate>().line = s;
-            rullPoint[k2].GetComponent<lineUpdate>().point0 = rullPoint[k1];
-            rullPoint[k2].GetComponent<lineUpdate>().point1 = rullPoint[k2];
-            rullPoint[k2].GetComponent<lineUpdate>().txt3D = textofDistance;
-            s.transform.SetParent(allObj);
+            rullPoint[endIndex].AddComponent<lineUpdate>();
+            rullPoint[endIndex].GetComponent<lineUpdate>().line = segment;
+            rullPoint[endIndex].GetComponent<lineUpdate>().point0 = rullPoint[startIndex];
+            rullPoint[endIndex].GetComponent<lineUpdate>().point1 = rullPoint[endIndex];
+            rullPoint[endIndex].GetComponent<lineUpdate>().txt3D = textofDistance;
+            segment.transform.SetParent(allObj);
             numberLine++;
-            lineGameobject.Add(s.gameObject);
-            lineGameobject2.Add(s.gameObject);
-            s.SetPosition(0, rullPoint[k1].transform.position);
+            lineGameobject.Add(segment.gameObject);
+            lineGameobject2.Add(segment.gameObject);
+            segment.SetPosition(0, rullPoint[startIndex].transform.position);
             // Uses a 0.2 m closing radius, tighter than the 0.23 m used in rull and moveC. Between
             // 0.2 and 0.23 m, the line ends at the point's own position rather than exactly at the
             // first point.
-            if (Vector3.Distance(rullPoint[0].transform.position, rullPoint[k2].transform.position) < 0.2 && numberPoint > 3)
+            if (Vector3.Distance(rullPoint[0].transform.position, rullPoint[endIndex].transform.position) < 0.2 && numberPoint > 3)
             {
-                rullPoint[k2].transform.position = rullPoint[0].transform.position;
-                rullPoint[k2].transform.localEulerAngles = rullPoint[0].transform.localEulerAngles;
-                s.SetPosition(1, rullPoint[0].transform.position);
+                rullPoint[endIndex].transform.position = rullPoint[0].transform.position;
+                rullPoint[endIndex].transform.localEulerAngles = rullPoint[0].transform.localEulerAngles;
+                segment.SetPosition(1, rullPoint[0].transform.position);
             }
             else
             {
-                s.SetPosition(1, rullPoint[k2].transform.position);
+                segment.SetPosition(1, rullPoint[endIndex].transform.position);
             }
             // Rotates the segment object by 90 degrees about y; the line's positions were already
             // set before this.
-            s.transform.eulerAngles += new Vector3(0.0f, 90.0f, 0.0f);
+            segment.transform.eulerAngles += new Vector3(0.0f, 90.0f, 0.0f);
 
             textofDistance.transform.SetParent(allObj);
 
@@ -598,24 +593,24 @@ namespace GoogleARCore.Examples.HelloAR
             textGameobject2.Add(textofDistance);
             textofDistance.transform.localScale *= 0.5f;
 
-            var g1 = rullPoint[k2].transform.position.x - rullPoint[k1].transform.position.x;
+            var deltaX = rullPoint[endIndex].transform.position.x - rullPoint[startIndex].transform.position.x;
             // Angle of the segment from the x axis, used to rotate the length label along the
             // line. Acos alone only gives 0 to 180 degrees, so the sign is flipped when the
             // segment runs toward negative z. A zero-length segment divides by zero.
-            var g1c1 = g1 / Vector3.Distance(rullPoint[k1].transform.position, rullPoint[k2].transform.position);
-            var s1 = Mathf.Acos(g1c1);
-            textofDistance.transform.position = (rullPoint[k1].transform.position + rullPoint[k2].transform.position) / 2;
-            if (rullPoint[k1].transform.position.z > rullPoint[k2].transform.position.z)
+            var cos = deltaX / Vector3.Distance(rullPoint[startIndex].transform.position, rullPoint[endIndex].transform.position);
+            var angle = Mathf.Acos(cos);
+            textofDistance.transform.position = (rullPoint[startIndex].transform.position + rullPoint[endIndex].transform.position) / 2;
+            if (rullPoint[startIndex].transform.position.z > rullPoint[endIndex].transform.position.z)
             {
-                s1 *= -1f;
+                angle *= -1f;
             }
-            textofDistance.transform.eulerAngles = new Vector3(textofDistance.transform.eulerAngles.x, textofDistance.transform.eulerAngles.y, s1 * Mathf.Rad2Deg);
+            textofDistance.transform.eulerAngles = new Vector3(textofDistance.transform.eulerAngles.x, textofDistance.transform.eulerAngles.y, angle * Mathf.Rad2Deg);
 
 
 
             textofDistance.transform.position -= new Vector3(0, 0, 0.06f);
             // Length in metres trimmed to two decimals, as the area text.
-            textofDistance.GetComponent<TextMesh>().text = Vector3.Distance(rullPoint[k1].transform.position, rullPoint[k2].transform.position).ToString("0.00######", CultureInfo.InvariantCulture).Remove(Vector3.Distance(rullPoint[k1].transform.position, rullPoint[k2].transform.position).ToString("0.00######", CultureInfo.InvariantCulture).IndexOf(".") + 3);
+            textofDistance.GetComponent<TextMesh>().text = Vector3.Distance(rullPoint[startIndex].transform.position, rullPoint[endIndex].transform.position).ToString("0.00######", CultureInfo.InvariantCulture).Remove(Vector3.Distance(rullPoint[startIndex].transform.position, rullPoint[endIndex].transform.position).ToString("0.00######", CultureInfo.InvariantCulture).IndexOf(".") + 3);
         }
         public void DeleteLine()
         {
@@ -653,39 +648,39 @@ namespace GoogleARCore.Examples.HelloAR
                 numberArray--;
             }
         }
-        public float AreaFind(int i1)
+        public float AreaFind(int start)
         {
-            float a1 = 0f;
-            float a2 = 0f;
-            float a = 0f;
+            float sumXZ = 0f;
+            float sumZX = 0f;
+            float twiceArea = 0f;
             float areaNow = 0f;
 
-            if (i1 == 0)
+            if (start == 0)
             {
-                i1 = 1;
+                start = 1;
             }
-            // Shoelace sum over the points of the current outline. It starts at index i1 - 1,
-            // where i1 is the numberArray value passed in; at 0 the start is clamped to index 0.
+            // Shoelace sum over the points of the current outline. It starts at index start - 1,
+            // where start is the numberArray value passed in; at 0 the start is clamped to index 0.
             // The closing pair back to the first point is not added here, because the last placed
             // point already sits on the first point. For a square (0,0),(1,0),(1,1),(0,1),(0,0),
-            // a1 - a2 = 2, giving an area of 1.
-            for (int i = i1 - 1; i < numberPoint - 1; i++)
+            // sumXZ - sumZX = 2, giving an area of 1.
+            for (int i = start - 1; i < numberPoint - 1; i++)
             {
-                a1 += rullPoint[i].transform.position.x * rullPoint[i + 1].transform.position.z;
-                a2 += rullPoint[i].transform.position.z * rullPoint[i + 1].transform.position.x;
+                sumXZ += rullPoint[i].transform.position.x * rullPoint[i + 1].transform.position.z;
+                sumZX += rullPoint[i].transform.position.z * rullPoint[i + 1].transform.position.x;
 
             }
             // The absolute value makes the result independent of whether the points were placed
             // clockwise or counter-clockwise.
-            if (a1 > a2)
+            if (sumXZ > sumZX)
             {
-                a = a1 - a2;
+                twiceArea = sumXZ - sumZX;
             }
             else
             {
-                a = a2 - a1;
+                twiceArea = sumZX - sumXZ;
             }
-            areaNow = a / 2f;
+            areaNow = twiceArea / 2f;
             // After an area is computed, every child under detPlaneCh is hidden.
             for (int i = 0; i < ARController.Instance.detPlaneCh.transform.childCount; i++)
             {
@@ -804,9 +799,9 @@ namespace GoogleARCore.Examples.HelloAR
         /// cursor is moved to the origin. Switching away destroys the preview lines so they are
         /// rebuilt later.
         /// </summary>
-        public void changeSurfacePoint(bool b)
+        public void changeSurfacePoint(bool drawLines)
         {
-            if (b)
+            if (drawLines)
             {
                 pin.transform.GetChild(0).GetComponent<MeshRenderer>().enabled = true;
                 plane.transform.position = Vector3.zero;
@@ -894,17 +889,16 @@ namespace GoogleARCore.Examples.HelloAR
 
                 if (Frame.Raycast(objPos.transform.position.x, objPos.transform.position.y, raycastFilter, out hit))
                 {
-                    GameObject aP;
+                    GameObject prefab;
                     if (hit.Trackable is FeaturePoint)
                     {
-                        aP = rullObj;
+                        prefab = rullObj;
                     }
                     else
                     {
-                        aP = rullObj;
+                        prefab = rullObj;
                     }
-                    var andyPlane = aP;
-                    andyPlane = Instantiate(aP, hit.Pose.position, hit.Pose.rotation);
+                    var point = Instantiate(prefab, hit.Pose.position, hit.Pose.rotation);
 
                 }
             }
@@ -943,50 +937,48 @@ namespace GoogleARCore.Examples.HelloAR
                     }
                     else
                     {
-                        GameObject aP;
+                        GameObject prefab;
                         if (hit.Trackable is FeaturePoint)
                         {
-                            aP = surfaceMatPrefab;
+                            prefab = surfaceMatPrefab;
                         }
                         else
                         {
-                            aP = surfaceMatPrefab;
+                            prefab = surfaceMatPrefab;
                         }
-                        var s = aP;
-                        s = Instantiate(aP, hit.Pose.position, hit.Pose.rotation);
-                        s.AddComponent<Rigidbody>();
-                        s.GetComponent<Rigidbody>().useGravity = false;
-                        s.GetComponent<Rigidbody>().isKinematic = true;
-                        s.AddComponent<BoxCollider>();
+                        var surface = Instantiate(prefab, hit.Pose.position, hit.Pose.rotation);
+                        surface.AddComponent<Rigidbody>();
+                        surface.GetComponent<Rigidbody>().useGravity = false;
+                        surface.GetComponent<Rigidbody>().isKinematic = true;
+                        surface.AddComponent<BoxCollider>();
                         // The surface mesh is placed at the origin, just 0.9 mm above the first
                         // point's height. This suggests its vertices are already in world x and z.
-                        s.transform.position = new Vector3(0f, rullPoint[0].transform.position.y + 0.0009f, 0f);
-                        s.transform.rotation = Quaternion.Euler(Vector3.zero);
-                        s.GetComponent<MeshRenderer>().material.shader = shadowMask;
-                        s.transform.localScale = Vector3.one;
-                        Destroy(s.GetComponent<PolygonTester>());
-                        planeForarea.Add(s);
-                        hh(s);
+                        surface.transform.position = new Vector3(0f, rullPoint[0].transform.position.y + 0.0009f, 0f);
+                        surface.transform.rotation = Quaternion.Euler(Vector3.zero);
+                        surface.GetComponent<MeshRenderer>().material.shader = shadowMask;
+                        surface.transform.localScale = Vector3.one;
+                        Destroy(surface.GetComponent<PolygonTester>());
+                        planeForarea.Add(surface);
+                        hh(surface);
 
                         PolygonTester.instance.dellComponent();
-                        var areaO = area2[area2.Count - 1].ToString();
                         // Reads the last entry of area. This must run before newArea clears that
                         // list.
-                        s.transform.GetChild(0).gameObject.GetComponent<TextMesh>().text = area[area.Count - 1].ToString("0.00######", CultureInfo.InvariantCulture).Remove(area[area.Count - 1].ToString("0.00######", CultureInfo.InvariantCulture).IndexOf(".") + 3);
-                        var aboutX = s.GetComponent<MeshRenderer>().bounds.max;
+                        surface.transform.GetChild(0).gameObject.GetComponent<TextMesh>().text = area[area.Count - 1].ToString("0.00######", CultureInfo.InvariantCulture).Remove(area[area.Count - 1].ToString("0.00######", CultureInfo.InvariantCulture).IndexOf(".") + 3);
+                        var boundsMax = surface.GetComponent<MeshRenderer>().bounds.max;
                         // The preview camera height is taken from the largest world bound
                         // coordinate, divided by 1.2.
-                        float s5 = Mathf.Max(aboutX.x, Mathf.Max(aboutX.y, aboutX.z))/1.2f;
+                        float cameraHeight = Mathf.Max(boundsMax.x, Mathf.Max(boundsMax.y, boundsMax.z))/1.2f;
 
                         // Reparents the points, lines and labels of the finished outline under the
                         // surface, so they move together when it is dragged.
-                        setParentG(s.transform);
-                        s.AddComponent<planeDoubleClick>();
-                        s.transform.GetChild(0).gameObject.transform.position = s.GetComponent<Renderer>().bounds.center + new Vector3(0, 0.005f, 0);
-                        s.transform.Find("Camera").transform.position = new Vector3(s.GetComponent<Renderer>().bounds.center.x, ((s5)), s.GetComponent<Renderer>().bounds.center.z);
-                        s.gameObject.SetActive(true);
+                        setParentG(surface.transform);
+                        surface.AddComponent<planeDoubleClick>();
+                        surface.transform.GetChild(0).gameObject.transform.position = surface.GetComponent<Renderer>().bounds.center + new Vector3(0, 0.005f, 0);
+                        surface.transform.Find("Camera").transform.position = new Vector3(surface.GetComponent<Renderer>().bounds.center.x, cameraHeight, surface.GetComponent<Renderer>().bounds.center.z);
+                        surface.gameObject.SetActive(true);
                         scanIcon.SetActive(false);
-                        s.transform.SetParent(newPlaneParent.transform);
+                        surface.transform.SetParent(newPlaneParent.transform);
                     }
                 }
             }
