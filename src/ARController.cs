@@ -107,8 +107,8 @@ public partial class ARController : MonoBehaviour
                 // Only the renderers are turned off, not the objects, because
                 // FindGameObjectsWithTag returns active objects only and cameraActChange must find
                 // them again.
-                GameObject[] backPlan = GameObject.FindGameObjectsWithTag("planeForSurface");
-                foreach (var item in backPlan)
+                GameObject[] surfacePlanes = GameObject.FindGameObjectsWithTag("planeForSurface");
+                foreach (var item in surfacePlanes)
                 {
                     if (item.GetComponent<MeshRenderer>())
                     {
@@ -146,10 +146,9 @@ public partial class ARController : MonoBehaviour
         
     }
     /// <summary>
-    /// The parameter is the tapped plane, not a gesture. Everything hidden by On_DoubleTap is
-    /// switched back on, whatever state it was in before.
+    /// Everything hidden by On_DoubleTap is switched back on, whatever state it was in before.
     /// </summary>
-    public IEnumerator cameraActChange(GameObject gesture)
+    public IEnumerator cameraActChange(GameObject tappedPlane)
     {
         // Waits for Screenshot to raise its flag, so overlays stay hidden for the whole capture.
         yield return new WaitUntil(() => Screenshot.instance.screenShot);
@@ -161,8 +160,8 @@ public partial class ARController : MonoBehaviour
             }
         }
 
-        GameObject[] backPlan = GameObject.FindGameObjectsWithTag("planeForSurface");
-        foreach (var item in backPlan)
+        GameObject[] surfacePlanes = GameObject.FindGameObjectsWithTag("planeForSurface");
+        foreach (var item in surfacePlanes)
         {
             if (item.GetComponent<MeshRenderer>())
             {
@@ -178,7 +177,7 @@ public partial class ARController : MonoBehaviour
         // Lowering the flag makes the next double tap wait for a fresh capture.
         Screenshot.instance.screenShot = false;
 
-        gesture.transform.Find("Camera").gameObject.SetActive(false);
+        tappedPlane.transform.Find("Camera").gameObject.SetActive(false);
         for (int i = 0; i < detPlaneCh.transform.childCount; i++)
         {
             detPlaneCh.transform.GetChild(i).gameObject.SetActive(true);
@@ -293,21 +292,20 @@ public partial class ARController : MonoBehaviour
     /// </summary>
     IEnumerator _WaitForDepthAndFindPlane(Vector3 pos,Quaternion ang)
     {
-        GameObject temp = null;
-        temp = Instantiate(currentItem,pos,ang);
-        clon = temp;
+        GameObject clone = Instantiate(currentItem,pos,ang);
+        clon = clone;
         Debug.Log("instantiated");
-        if (temp == null)
+        if (clone == null)
             yield break;
 
        
-            temp.SetActive(true);
+            clone.SetActive(true);
 
-            myGameObjects.Add(temp);
-        temp.transform.tag = "itemparent";
+            myGameObjects.Add(clone);
+        clone.transform.tag = "itemparent";
         // The first collider found becomes the touch target. Floor placement below also needs a
         // BoxCollider on that object.
-        GameObject item = temp.GetComponentInChildren<Collider>().gameObject;
+        GameObject item = clone.GetComponentInChildren<Collider>().gameObject;
         item.transform.tag = "item";
         if (currentSurface == Surface.Floor)
         {
@@ -316,10 +314,10 @@ public partial class ARController : MonoBehaviour
                 Debug.Log(447);
                 var plane = Instantiate(planePrefab, item.transform);
 
-                var plamerot = Instantiate(planeRot, item.transform);
+                var rotationMarker = Instantiate(planeRot, item.transform);
                 // Lifted 0.01 above the base plane so the two coplanar quads don't flicker.
-                plamerot.transform.localPosition += new Vector3(0, 0.01f, 0);
-                plamerot.transform.tag = "planerot";
+                rotationMarker.transform.localPosition += new Vector3(0, 0.01f, 0);
+                rotationMarker.transform.tag = "planerot";
 
                 // Both sizes come from the collider width. For size.x = 1 the base is 1.2 by 1.2
                 // and the rotation marker is about 0.143.
@@ -327,7 +325,7 @@ public partial class ARController : MonoBehaviour
 
                 item.AddComponent<ObjClick>();
             
-                plamerot.transform.localScale = new Vector3(item.GetComponent<BoxCollider>().size.x/7, 0, item.GetComponent<BoxCollider>().size.x/7);
+                rotationMarker.transform.localScale = new Vector3(item.GetComponent<BoxCollider>().size.x/7, 0, item.GetComponent<BoxCollider>().size.x/7);
             }
         }
         var easyTouchTap = item.AddComponent<QuickTap>();
@@ -353,16 +351,15 @@ public partial class ARController : MonoBehaviour
            quickDrag.axesAction = QuickBase.AffectedAxesAction.XZ;
 
 
-            QuickTwist curSwipe;
-            curSwipe = item.AddComponent<QuickTwist>();
-            curSwipe.isGestureOnMe = true;
-            curSwipe.enableSimpleAction = true;
-            curSwipe.directAction = QuickBase.DirectAction.Rotate;
-            curSwipe.axesAction = QuickBase.AffectedAxesAction.Y;
-            curSwipe.resetPhysic = true;
-            curSwipe.isMultiTouch = true;
-            curSwipe.is2Finger = true;
-            curSwipe.enabled = true;
+            QuickTwist quickTwist = item.AddComponent<QuickTwist>();
+            quickTwist.isGestureOnMe = true;
+            quickTwist.enableSimpleAction = true;
+            quickTwist.directAction = QuickBase.DirectAction.Rotate;
+            quickTwist.axesAction = QuickBase.AffectedAxesAction.Y;
+            quickTwist.resetPhysic = true;
+            quickTwist.isMultiTouch = true;
+            quickTwist.is2Finger = true;
+            quickTwist.enabled = true;
             
 
             EasyTouch.On_Drag -= On_Drag;
@@ -377,16 +374,15 @@ public partial class ARController : MonoBehaviour
             quickDrag.axesAction = QuickBase.AffectedAxesAction.XZ;
 
 
-            QuickTwist curSwipe;
-            curSwipe = item.AddComponent<QuickTwist>();
-            curSwipe.isGestureOnMe = true;
-            curSwipe.enableSimpleAction = true;
-            curSwipe.directAction = QuickBase.DirectAction.Rotate;
-            curSwipe.axesAction = QuickBase.AffectedAxesAction.Z;
-            curSwipe.resetPhysic = true;
-            curSwipe.isMultiTouch = true;
-            curSwipe.is2Finger = true;
-            curSwipe.enabled = true;
+            QuickTwist quickTwist = item.AddComponent<QuickTwist>();
+            quickTwist.isGestureOnMe = true;
+            quickTwist.enableSimpleAction = true;
+            quickTwist.directAction = QuickBase.DirectAction.Rotate;
+            quickTwist.axesAction = QuickBase.AffectedAxesAction.Z;
+            quickTwist.resetPhysic = true;
+            quickTwist.isMultiTouch = true;
+            quickTwist.is2Finger = true;
+            quickTwist.enabled = true;
 
             EasyTouch.On_Drag -= On_DragWall;
             EasyTouch.On_Drag += On_DragWall;
@@ -406,7 +402,6 @@ public partial class ARController : MonoBehaviour
         UIController.Instance.shotButton.SetActive(true);
         Vector3 sc = currentInitScale;
         currentItem.transform.localScale = new Vector3(sc.x * _scaleFactor, sc.y * _scaleFactor, sc.z * _scaleFactor);
-        Vector3 _rot = Vector3.zero;
         yield return new WaitForEndOfFrame();
         switch (currentSurface)
         {
@@ -565,8 +560,8 @@ public partial class ARController : MonoBehaviour
                 detPlaneCh.transform.GetChild(0).gameObject.GetComponent<MeshRenderer>().material.mainTexture = currentItem.transform.GetChild(0).transform.GetChild(0).GetComponent<MeshRenderer>().material.mainTexture;
                 detPlaneCh.transform.GetChild(0).gameObject.GetComponent<MeshRenderer>().material.shader = lamShader;
                 
-            var plane = GameObject.FindGameObjectsWithTag("prajectorPlane");
-            foreach (var item in plane)
+            var projectorPlanes = GameObject.FindGameObjectsWithTag("prajectorPlane");
+            foreach (var item in projectorPlanes)
             {
                 item.gameObject.SetActive(false);
             }
@@ -581,8 +576,8 @@ public partial class ARController : MonoBehaviour
             // always be false.
             if (detPlaneCh.transform.GetChild(0).gameObject.GetComponent<MeshRenderer>().material.shader != normShader)
             {
-                var plane = GameObject.FindGameObjectsWithTag("prajectorPlane");
-                foreach (var item in plane)
+                var projectorPlanes = GameObject.FindGameObjectsWithTag("prajectorPlane");
+                foreach (var item in projectorPlanes)
                 {
                     item.gameObject.SetActive(true);
                 }
@@ -599,10 +594,10 @@ public partial class ARController : MonoBehaviour
     /// The calibration quad is tilted locally: 0° for floor, 90° for wall, 180° for ceiling, so it
     /// faces down. None changes nothing.
     /// </summary>
-    public void ChooseSurface(Surface sf)
+    public void ChooseSurface(Surface surface)
     {
 
-        switch (sf)
+        switch (surface)
         {
             case Surface.Floor:
                 currentSurface = Surface.Floor;
