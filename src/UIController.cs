@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using System;
 using System.Linq;
 using UnityEngine.EventSystems;
-using static UIController;
 
 /// <summary>
 /// Drives the catalogue screens (categories, brands, subcategories, items, banners), the item-info
@@ -543,13 +542,13 @@ public class UIController : MonoBehaviour
 
     public void showiteminfobutton()
     {
-        string s = ARController.selectedgameobject.transform.root.gameObject.name;
+        string itemName = ARController.selectedgameobject.transform.root.gameObject.name;
         // Drops the last 7 characters of the root name to get back the item name. This assumes the
         // placed root is named after the item plus a fixed 7-character suffix. If no entry
         // matches, FindIndex returns -1 and the list index throws.
-        s = s.Substring(0, s.Length - 7);
-        int h= placedItems.FindIndex(z => z.name == s.ToString());
-        var item = placedItems[h];
+        itemName = itemName.Substring(0, itemName.Length - 7);
+        int index = placedItems.FindIndex(z => z.name == itemName);
+        var item = placedItems[index];
         LoadItemInfo(item);
         OpenCloseItemInfo(true);
         itemselected.SetActive(false);
@@ -788,7 +787,7 @@ public class UIController : MonoBehaviour
 
                 arScrollBtn.sprite = sOpened;
             }
-            openScrollAR = open == 1 ? true : false;
+            openScrollAR = open == 1;
         }
         else
         {
@@ -992,24 +991,19 @@ public class UIController : MonoBehaviour
     /// </summary>
     public IEnumerator ShowInfo(string surf)
     {
-        GameObject activeObject = null;
         switch (surf)
         {
             case "floor":
                 infoFloor.SetActive(true);
                 calibPlaneCanvas.SetActive(true);
-                activeObject = infoFloor;
-
                 break;
             case "wall":
                 infoWall.SetActive(true);
                 calibPlaneCanvas.SetActive(true);
-                activeObject = infoWall;
                 break;
             case "ceiling":
                 infoCeiling.SetActive(true);
                 calibPlaneCanvas.SetActive(true);
-                activeObject = infoCeiling;
                 break;
         }
         yield return new WaitForSeconds(3f);
@@ -1017,15 +1011,12 @@ public class UIController : MonoBehaviour
         {
             case "floor":
                 infoFloor.SetActive(false);
-                activeObject = infoFloor;
                 break;
             case "wall":
                 infoWall.SetActive(false);
-                activeObject = infoWall;
                 break;
             case "ceiling":
                 infoCeiling.SetActive(false);
-                activeObject = infoCeiling;
                 break;
         }
     }
