@@ -38,7 +38,7 @@ public class AndroidRecordManager : MonoBehaviour
     public static AndroidRecordManager Instance;
     public bool isRunning { get; private set; }
 
-    private bool in_saveing_process = false;
+    private bool in_saving_process = false;
 
     public void DeInit()
     {
@@ -76,7 +76,7 @@ public class AndroidRecordManager : MonoBehaviour
 
         // The video height follows the screen's aspect ratio, and the branch above is overwritten
         // by it. For example, width 720 on a 1920x1080 screen gives 720*1.777 = 1280.
-        float frameRatio = (float)Screen.height / (float)Screen.width;
+        float frameRatio = (float)Screen.height / Screen.width;
 
         this.videoHeight = (int)(this.videoWidth * frameRatio);
 
@@ -107,7 +107,7 @@ public class AndroidRecordManager : MonoBehaviour
 
         // Advancing by a fixed interval, rather than from the current time, spaces frames at
         // 1/fps. At 30 fps this is about 0.033 s per frame.
-        nextCaptureTime += 1.0f / (float)videoFrameRate;
+        nextCaptureTime += 1.0f / videoFrameRate;
 
     }
 
@@ -195,7 +195,7 @@ public class AndroidRecordManager : MonoBehaviour
 
         this.isRunning = false;
         Debug.Log("--- videoFrameRate = " + this.videoFrameRate);
-        Debug.Log("--- 1.0f / videoFrameRate = " + ((1.0f) / videoFrameRate));
+        Debug.Log("--- 1.0f / videoFrameRate = " + (1.0f / videoFrameRate));
     }
 
 
@@ -208,7 +208,7 @@ public class AndroidRecordManager : MonoBehaviour
         {
             return;
         }
-        in_saveing_process = false;
+        in_saving_process = false;
 
 
         Debug.Log("Start Recording");
@@ -233,11 +233,11 @@ public class AndroidRecordManager : MonoBehaviour
         param[3].i = this.videoBitRate;
         AndroidJNI.CallVoidMethod(this.capturingObject, initCapturingMethodID, param);
 
-        DateTime ct = System.DateTime.Now;
+        DateTime now = DateTime.Now;
 
         // For example, the name can be ArSceneCapturing170324051230123.mp4, where "hh" is a
         // 12-hour clock, so morning and afternoon recordings can give the same name.
-        string path = this.fileName + ct.ToString("ddMMyyhhmmssfff") + ".mp4";
+        string path = this.fileName + now.ToString("ddMMyyhhmmssfff") + ".mp4";
 
         jvalue[] param2 = new jvalue[1];
         // The Java side gets a plain concatenation of the two strings, whereas videoFullDir uses
@@ -305,7 +305,7 @@ public class AndroidRecordManager : MonoBehaviour
 
         // The flag stops a second save coroutine from starting if StopCapturing is called again
         // during the same recording.
-        if (!in_saveing_process)
+        if (!in_saving_process)
         {
             StartCoroutine(SavingTheVideo());
         }
@@ -323,7 +323,7 @@ public class AndroidRecordManager : MonoBehaviour
 
     IEnumerator SavingTheVideo()
     {
-        in_saveing_process = true;
+        in_saving_process = true;
         string path = this.videoFullDir;
 
         Debug.Log("Starting Save The Captured Video");

@@ -23,7 +23,7 @@ public class ScreenRecordingManager : MonoBehaviour {
 
 
 
-    private AndroidRecordManager        andoid_record_manager;
+    private AndroidRecordManager        android_record_manager;
 	private iVidCapPro_SampleManager    i_Vid_Cap_Pro_SampleManager;
 
 
@@ -52,7 +52,7 @@ public class ScreenRecordingManager : MonoBehaviour {
     public void Awake()
     {        
         i_Vid_Cap_Pro_SampleManager = null;
-        andoid_record_manager = null;     
+        android_record_manager = null;     
         // The flag is static, so reset it here in case it outlived an earlier instance.
         inRecordingProcess = false;
         if (Application.platform == RuntimePlatform.IPhonePlayer)
@@ -64,8 +64,8 @@ public class ScreenRecordingManager : MonoBehaviour {
 
         if (Application.platform == RuntimePlatform.Android)
         {
-            andoid_record_manager = Camera.main.gameObject.AddComponent<AndroidRecordManager>();
-            andoid_record_manager.Init();
+            android_record_manager = Camera.main.gameObject.AddComponent<AndroidRecordManager>();
+            android_record_manager.Init();
             Debug.Log("Initilaize Android Screen Recording ");
         }
 
@@ -78,9 +78,9 @@ public class ScreenRecordingManager : MonoBehaviour {
     public void DeInit()
     {
 
-        if (andoid_record_manager != null)
+        if (android_record_manager != null)
         {
-            Destroy(andoid_record_manager);
+            Destroy(android_record_manager);
         }
 
         if (i_Vid_Cap_Pro_SampleManager != null)
@@ -144,15 +144,15 @@ public class ScreenRecordingManager : MonoBehaviour {
         if (Application.platform == RuntimePlatform.Android)
         {
             // On Android, the recorder is only added once the microphone is authorized.
-            if (andoid_record_manager == null && Application.HasUserAuthorization(UserAuthorization.Microphone))
+            if (android_record_manager == null && Application.HasUserAuthorization(UserAuthorization.Microphone))
             {
-                andoid_record_manager = Camera.main.gameObject.AddComponent<AndroidRecordManager>();
-                andoid_record_manager.Init();
+                android_record_manager = Camera.main.gameObject.AddComponent<AndroidRecordManager>();
+                android_record_manager.Init();
             }
             yield return new WaitForEndOfFrame();
-            if (andoid_record_manager != null)
+            if (android_record_manager != null)
             {
-                andoid_record_manager.StartCapturing();
+                android_record_manager.StartCapturing();
             }
             Debug.Log("Initilaize Android Screen Recording ");
         }
@@ -194,9 +194,9 @@ public class ScreenRecordingManager : MonoBehaviour {
             i_Vid_Cap_Pro_SampleManager.PrepareingToStopRecording();
         }
         
-        if (andoid_record_manager!= null)
+        if (android_record_manager!= null)
         {
-            andoid_record_manager.StopCapturing();
+            android_record_manager.StopCapturing();
         }
 
         is_recording = false;
