@@ -163,7 +163,7 @@ public class Favourites : MonoBehaviour
     {
         url += "items";
         WWWForm wf = new WWWForm();
-        wf.AddField("ids", "" + pattern + "");
+        wf.AddField("ids", pattern);
         WWW www = new WWW(url, wf);
         yield return www;
         ItemJsonStruct jsc = new ItemJsonStruct();
@@ -184,11 +184,11 @@ public class Favourites : MonoBehaviour
     }
     public void CompareResult()
     {
-        List<Item> temp = UpdateItems.ToList<Item>();
+        List<Item> updated = UpdateItems.ToList<Item>();
         for (int i = 0; i < FavItems.Count; i++)
         {
-            Item temp2 = temp.Find(x => x.id == FavItems[i].id);
-            if (temp2 == null)
+            Item updatedItem = updated.Find(x => x.id == FavItems[i].id);
+            if (updatedItem == null)
             {
                 // Removal shifts later items down one place, so the index steps back to avoid
                 // skipping the next item.
@@ -197,7 +197,7 @@ public class Favourites : MonoBehaviour
             else
             {
                 // The server copy replaces the stored one and is saved at once.
-                FavItems[i] = (temp2);
+                FavItems[i] = updatedItem;
                 SaveData();
             }
         }
@@ -206,8 +206,8 @@ public class Favourites : MonoBehaviour
         {
             AddFavButton(i);
         }
-        temp.Clear();
-        temp = null;
+        updated.Clear();
+        updated = null;
         UpdateItems = null;
     }
 }

@@ -280,10 +280,7 @@ public class RequestMaker : MonoBehaviour
         using (System.IO.Stream data = client.OpenRead(URI))
         using (System.IO.StreamReader reader = new System.IO.StreamReader(data))
         {
-            string s = reader.ReadToEnd();
-            data.Close();
-            reader.Close();
-            return s;
+            return reader.ReadToEnd();
         }
     }
 
@@ -346,7 +343,7 @@ public class RequestMaker : MonoBehaviour
         {
             // Removes the trailing "items" (5 characters) so the path becomes "banner/{id}"; this
             // assumes no filter was added before.
-            url = url.Substring(0, (url.Length - 5));
+            url = url.Substring(0, url.Length - 5);
             url += "banner/" + bannerID;
         }
         Debug.Log(url);
@@ -384,9 +381,9 @@ public class RequestMaker : MonoBehaviour
         for (int i = 0; i < bannerImages.Length; i++)
         {
             Button b = bannerImages[i].gameObject.GetComponent<Button>();
-            // idx is copied per iteration so each listener keeps its own banner ID.
-            string idx = banners[i].id.ToString();
-            b.onClick.AddListener(() => UIController.Instance.ShowItems(string.Empty, string.Empty, string.Empty, idx));
+            // bannerID is copied per iteration so each listener keeps its own banner ID.
+            string bannerID = banners[i].id.ToString();
+            b.onClick.AddListener(() => UIController.Instance.ShowItems(string.Empty, string.Empty, string.Empty, bannerID));
         }
     }
 
@@ -405,8 +402,8 @@ public class RequestMaker : MonoBehaviour
 
                 Button b = g.GetComponent<Button>();
                 // Copied into a local so each button's closure holds its own category ID.
-                int inx = c.id;
-                b.onClick.AddListener(() => UIController.Instance.ShowSubcategories(inx.ToString(), UIController.Instance.curBID));
+                int id = c.id;
+                b.onClick.AddListener(() => UIController.Instance.ShowSubcategories(id.ToString(), UIController.Instance.curBID));
             }
         }
 

@@ -35,11 +35,11 @@ public class Screenshot : MonoBehaviour
         DestroyObject(imageAfterScreenShot.texture);
     }
 
-    public void uiGameObectSetactive(bool boo)
+    public void uiGameObectSetactive(bool active)
     {
         for (int a = 0; a < uiGameobject.Length; a++)
         {
-            uiGameobject[a].SetActive(boo);
+            uiGameobject[a].SetActive(active);
         }
     }
 
@@ -178,14 +178,12 @@ public class Screenshot : MonoBehaviour
         }
         else if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            string relativePath = Application.persistentDataPath + "/" + screenshotFilename;
-            path = relativePath;
+            path = Application.persistentDataPath + "/" + screenshotFilename;
         }
         else
         {
             // Relative name, so the file is resolved against the process working directory.
-            string screenshotFilePath = screenshotFilename;
-            path = screenshotFilePath;
+            path = screenshotFilename;
         }
 
         byte[] bytes = texture.EncodeToJPG();
