@@ -22,7 +22,7 @@ public class RandomizeNumbers : MonoBehaviour
 
     public UnityEvent OnRandomDone;
 
-    private int prevRandomIndex;
+    private int prevRandomNumber;
     [SerializeField] private int[] numbersToBeRandomized;
 
     /// <summary>
@@ -47,17 +47,15 @@ public class RandomizeNumbers : MonoBehaviour
             // Without repeats, the same value is not picked twice in a row where another exists.
             if (allowRepeating == false && numbersToBeRandomized.Length > 1)
             {
-                // Despite the field name, prevRandomIndex holds the last picked value rather than
-                // an index.
-                if (GetRandomizedNumber == prevRandomIndex)
+                if (GetRandomizedNumber == prevRandomNumber)
                 {
-                    List<int> filterListToPreventInifinitLooping = numbersToBeRandomized.ToList();
-                    filterListToPreventInifinitLooping.RemoveAt(randIndex);
-                    randIndex = UnityEngine.Random.Range(0, filterListToPreventInifinitLooping.Count);
-                    GetRandomizedNumber = filterListToPreventInifinitLooping[randIndex];
+                    List<int> filterListToPreventInfiniteLooping = numbersToBeRandomized.ToList();
+                    filterListToPreventInfiniteLooping.RemoveAt(randIndex);
+                    randIndex = UnityEngine.Random.Range(0, filterListToPreventInfiniteLooping.Count);
+                    GetRandomizedNumber = filterListToPreventInfiniteLooping[randIndex];
                 }
             }
-            prevRandomIndex = GetRandomizedNumber;
+            prevRandomNumber = GetRandomizedNumber;
             if(OnRandomDone != null)
             {
                 OnRandomDone.Invoke();

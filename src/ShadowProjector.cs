@@ -17,8 +17,8 @@ public class ShadowProjector : MonoBehaviour
 
     private Vector3 initialLossyScale = Vector3.zero;
     private Vector3 targetInitialLossyScale = Vector3.zero;
-    private int Alpha_Proparty_Key = Shader.PropertyToID("_Alpha");
-    private int Ambient_Proparty_Key = Shader.PropertyToID("_Ambient");
+    private int Alpha_Property_Key = Shader.PropertyToID("_Alpha");
+    private int Ambient_Property_Key = Shader.PropertyToID("_Ambient");
 
     /// <summary>
     /// 프로젝터를 반환합니다.
@@ -93,12 +93,12 @@ public class ShadowProjector : MonoBehaviour
     {
         get
         {
-            return shadowProjector.material.GetFloat(Alpha_Proparty_Key);
+            return shadowProjector.material.GetFloat(Alpha_Property_Key);
         }
         set
         {
             //0 ~ 1
-            shadowProjector.material.SetFloat(Alpha_Proparty_Key, Mathf.Clamp(value, 0.0f, 1.0f));
+            shadowProjector.material.SetFloat(Alpha_Property_Key, Mathf.Clamp(value, 0.0f, 1.0f));
         }
     }
 
@@ -109,12 +109,12 @@ public class ShadowProjector : MonoBehaviour
     {
         get
         {
-            return shadowProjector.material.GetFloat(Ambient_Proparty_Key);
+            return shadowProjector.material.GetFloat(Ambient_Property_Key);
         }
         set
         {
             //0 ~ 1
-            shadowProjector.material.SetFloat(Ambient_Proparty_Key, Mathf.Clamp(value, 0.0f, 1.0f));
+            shadowProjector.material.SetFloat(Ambient_Property_Key, Mathf.Clamp(value, 0.0f, 1.0f));
         }
     }
 

@@ -37,36 +37,36 @@ public class TransformControllModul : MonoBehaviour
         defoultTargetTransform.localPosition = Vector3.zero;
     }
 
-    // ======== Multiplaying Transforms Start ========
+    // ======== Multiplying Transforms Start ========
 
     public void MultiplyWithPosition(int transformesDatasIndex)
     {
         // Named arguments leave the skipped flags at their default of false, so only the position
         // is scaled.
-        MultiplyTransfomrData(transformesDatasIndex, true, space : Space.World);
+        MultiplyTransformData(transformesDatasIndex, true, space : Space.World);
     }
     public void MultiplyWithLocalPosition(int transformesDatasIndex)
     {
-        MultiplyTransfomrData(transformesDatasIndex, true, space : Space.Self);
+        MultiplyTransformData(transformesDatasIndex, true, space : Space.Self);
     }
     public void MultiplyWithRotation(int transformesDatasIndex)
     {
-        MultiplyTransfomrData(transformesDatasIndex, false, true, space : Space.World);
+        MultiplyTransformData(transformesDatasIndex, false, true, space : Space.World);
     }
     public void MultiplyWithLocalRotation(int transformesDatasIndex)
     {
-        MultiplyTransfomrData(transformesDatasIndex, false, true, space : Space.Self);
+        MultiplyTransformData(transformesDatasIndex, false, true, space : Space.Self);
     }
     public void MultiplyWithLocalScale(int transformesDatasIndex)
     {
-        MultiplyTransfomrData(transformesDatasIndex, false, false, true, space : Space.Self);
+        MultiplyTransformData(transformesDatasIndex, false, false, true, space : Space.Self);
     }
 
     /// <summary>
     /// Each axis is multiplied separately. For example, a position of (2, 3, 4) times (1, 0, 2)
     /// gives (2, 0, 8).
     /// </summary>
-    void MultiplyTransfomrData(int index, bool multiplyWithPosition = false, bool multiplyWithRotation = false, bool multiplyWithScale = false, Space space = Space.Self)
+    void MultiplyTransformData(int index, bool multiplyWithPosition = false, bool multiplyWithRotation = false, bool multiplyWithScale = false, Space space = Space.Self)
     {
         // A null or empty array turns every operation into a no-op, but a target that is not set
         // still throws.
@@ -103,37 +103,37 @@ public class TransformControllModul : MonoBehaviour
             }
         }
     }
-    // ======== Multiplaying Transforms End ========
+    // ======== Multiplying Transforms End ========
 
     // ======== Adding Transforms Start ========
 
     public void AddToPosition(int transformesDatasIndex)
     {
-        AddTransfomrData(transformesDatasIndex, true, false, false, Space.World);
+        AddTransformData(transformesDatasIndex, true, false, false, Space.World);
     }
     public void AddToLocalPosition(int transformesDatasIndex)
     {
-        AddTransfomrData(transformesDatasIndex, true, false, false, Space.Self);
+        AddTransformData(transformesDatasIndex, true, false, false, Space.Self);
     }
 
     public void AddToRotation(int transformesDatasIndex)
     {
-        AddTransfomrData(transformesDatasIndex, false, true, false, Space.World);
+        AddTransformData(transformesDatasIndex, false, true, false, Space.World);
     }
     public void AddToLocalRotation(int transformesDatasIndex)
     {
-        AddTransfomrData(transformesDatasIndex, false, true, false, Space.Self);
+        AddTransformData(transformesDatasIndex, false, true, false, Space.Self);
     }
     public void AddToLocalScale(int transformesDatasIndex)
     {
-        AddTransfomrData(transformesDatasIndex, false, false, true, Space.Self);
+        AddTransformData(transformesDatasIndex, false, false, true, Space.Self);
     }
 
     /// <summary>
     /// Adds component-wise, for example a local position of (1, 0, 0) plus (0, 2, 0) gives (1, 2,
     /// 0).
     /// </summary>
-    void AddTransfomrData(int index, bool addToPosition = false, bool addToRotation = false, bool addToScale = false, Space space = Space.Self)
+    void AddTransformData(int index, bool addToPosition = false, bool addToRotation = false, bool addToScale = false, Space space = Space.Self)
     {
         if (transformesDatas != null && transformesDatas.Length > 0)
         {
@@ -167,36 +167,36 @@ public class TransformControllModul : MonoBehaviour
     }
     // ======== Adding Transforms End ========
 
-    // ======== Setting Transfroms Start ========
+    // ======== Setting Transforms Start ========
 
     public void SetLocalPosition(int transformesDatasIndex)
     {
-        SetTransfomrData(transformesDatasIndex, true, false, false, Space.Self);
+        SetTransformData(transformesDatasIndex, true, false, false, Space.Self);
     }
     public void SetLocalScale(int transformesDatasIndex)
     {
-        SetTransfomrData(transformesDatasIndex, false, false, true, Space.Self);
+        SetTransformData(transformesDatasIndex, false, false, true, Space.Self);
     }
     public void SetLocalRotation(int transformesDatasIndex)
     {
-        SetTransfomrData(transformesDatasIndex, false, true, false, Space.Self);
+        SetTransformData(transformesDatasIndex, false, true, false, Space.Self);
     }
 
     public void SetPosition(int transformesDatasIndex)
     {
-        SetTransfomrData(transformesDatasIndex, true, false, false, Space.World);
+        SetTransformData(transformesDatasIndex, true, false, false, Space.World);
     }
 
     public void SetRotation(int transformesDatasIndex)
     {
-        SetTransfomrData(transformesDatasIndex, false, true, false, Space.World);
+        SetTransformData(transformesDatasIndex, false, true, false, Space.World);
     }
 
     /// <summary>
     /// Overwrites the selected channels with the stored values. Scale is only ever set as
     /// localScale.
     /// </summary>
-    void SetTransfomrData(int index, bool overridePositions = false, bool overrideRotation = false, bool overrideScale = false, Space space = Space.Self)
+    void SetTransformData(int index, bool overridePositions = false, bool overrideRotation = false, bool overrideScale = false, Space space = Space.Self)
     {
         if (transformesDatas != null && transformesDatas.Length > 0)
         {
@@ -228,7 +228,7 @@ public class TransformControllModul : MonoBehaviour
             }
         }
     }
-    // ======== Setting Transfroms End ========
+    // ======== Setting Transforms End ========
 }
 [System.Serializable] public class TransformDataModul
 {

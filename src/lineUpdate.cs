@@ -44,28 +44,28 @@ public class lineUpdate : MonoBehaviour
             {
                 txt3D.SetActive(true);
             }
-            float leght = point1.transform.position.x - point0.transform.position.x;
+            float deltaX = point1.transform.position.x - point0.transform.position.x;
             // The cosine of the segment's angle to the x axis; if both points coincide the
             // distance is zero and the result is NaN.
-            float cos = leght / Vector3.Distance(point0.transform.position, point1.transform.position);
-            float fi = Mathf.Acos(cos);
+            float cos = deltaX / Vector3.Distance(point0.transform.position, point1.transform.position);
+            float angle = Mathf.Acos(cos);
 
             txt3D.transform.position = (point0.transform.position + point1.transform.position) / 2;
             // Acos only returns 0 to pi, so the sign is flipped by the z order to rotate the label
             // to either side.
             if (point0.transform.position.z > point1.transform.position.z)
             {
-                fi = fi * -1;
+                angle = angle * -1;
             }
 
-            txt3D.transform.eulerAngles = new Vector3(txt3D.transform.eulerAngles.x, txt3D.transform.eulerAngles.y, fi * Mathf.Rad2Deg);
+            txt3D.transform.eulerAngles = new Vector3(txt3D.transform.eulerAngles.x, txt3D.transform.eulerAngles.y, angle * Mathf.Rad2Deg);
             // Moves the label 0.06 units along -z off the line's midpoint.
             txt3D.transform.position -= new Vector3(0, 0, 0.06f);
 
-            string a = Vector3.Distance(point0.transform.position, point1.transform.position).ToString("0.00######", CultureInfo.InvariantCulture);
+            string lengthText = Vector3.Distance(point0.transform.position, point1.transform.position).ToString("0.00######", CultureInfo.InvariantCulture);
             // Keeps two decimals by cutting the text, not rounding: "1.23456" gives "1.23" and 1
             // gives "1.00".
-            txt3D.GetComponent<TextMesh>().text = a.Remove(a.IndexOf(".") + 3);
+            txt3D.GetComponent<TextMesh>().text = lengthText.Remove(lengthText.IndexOf(".") + 3);
             txt = false;
         }
     }
